@@ -1,0 +1,2 @@
+[System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.0.30319.33440")]
+public delegate void GetSrvStatusCompletedEventHandler(object sender, GetSrvStatusCompletedEventArgs e);
