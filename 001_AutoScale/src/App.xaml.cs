@@ -54,7 +54,7 @@ namespace AutoScale
                 {
                     if (process.Id != current.Id)
                     {
-                        if ((Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == current.MainModule.FileName))
+                        if ((Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == process.MainModule.FileName))
                         {
                             MessageBox.Show("程序已打开", "P", MessageBoxButton.OK, MessageBoxImage.Hand);
                             // Environment.Exit ends the process at once; the return is never
@@ -168,7 +168,7 @@ namespace AutoScale
                 if (File.Exists(AppDomain.CurrentDomain.BaseDirectory + "LogDirs.xml"))
                 {
                     XmlDocument xml = new XmlDocument();
-                    xml.Load(File.Open("LogDirs.xml", FileMode.Open));
+                    xml.Load(AppDomain.CurrentDomain.BaseDirectory + "LogDirs.xml");
                     // ChildNodes[1] is the second top-level node, the root element when an XML
                     // declaration comes first. "days" sets the age limit. Each child of "dirs" is
                     // a path relative to BaseDirectory, and paths that do not exist are ignored.
@@ -226,19 +226,15 @@ namespace AutoScale
                 // holds files makes Directory.Delete throw, which the catch swallows, so that
                 // directory stays.
                 string[] strDirs = Directory.GetDirectories(path);
-                //如果没有子文件夹,那么就是空文件夹了
-                if (strDirs.Length == 0)
-                {
-                    foreach (string dir in ltDirs)
-                    {
-                        if (path == dir)
-                            return;
-                    }
-                }
-
                 //使用递归以找出所有子文件夹的子文件夹
                 for (int i = 0; i < strDirs.Length; i++)
                     DeleteEmptyDir(strDirs[i], ltDirs);
+                // A configured root is kept, even once its subfolders are gone.
+                foreach (string dir in ltDirs)
+                {
+                    if (path == dir)
+                        return;
+                }
                 //删除空文件夹
                 Directory.Delete(path);
             }

@@ -54,13 +54,15 @@ namespace AutoScale.ComposeParts
                 // Each contract name must match the name an add-in uses in its import, or that
                 // import is left unfilled.
                 AttributedModelServices.ComposeExportedValue<Dictionary<string, string>>(container, "LoginUser", loginUser);
-                AttributedModelServices.ComposeExportedValue<Dictionary<string, System.Collections.Hashtable>>(container, "LanguageDic", LanguageDic);
+                AttributedModelServices.ComposeExportedValue<Dictionary<string, System.Collections.Hashtable>>(container, "Languages", LanguageDic);
                 AttributedModelServices.ComposeExportedValue<Dictionary<string, System.Collections.Hashtable>>(container, "FormLanguages", dicFormLanguages);
                 AttributedModelServices.ComposeExportedValue<DictionaryEx<string, System.Collections.Hashtable>>(container, "GlobalEvent", dicGlobalEvent);
                 AttributedModelServices.ComposeExportedValue<List<MenuParamModel>>(container, "AuthList", authList);
                 AttributedModelServices.ComposeExportedValue<ActionReturnParamsEventArgs>(container, "CheckDog", CheckDog);
                 AttributedModelServices.ComposeExportedValue<Dictionary<string, System.Collections.Hashtable>>(container, "SystemRealParams", SystemRealParams);
 
+                // Fills the [ImportMany] control factories.
+                container.ComposeParts(this);
                 //获取自定义插件集合，实例按Lazy延迟创建
                 ext_CustomPartLists = container.GetExports<ICustomCompose, IDictionary<string, object>>();
             }
