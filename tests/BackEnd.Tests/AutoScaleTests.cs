@@ -1,0 +1,115 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Linq;
+using AutoScale;
+using AutoScale.ComposeParts;
+using AutoScaleEncryptDogMtd;
+using ComponentParts;
+using Xunit;
+
+namespace BackEnd.Tests
+{
+    /// <summary>
+    /// A scale-controller add-in as the host finds it in ComposeParts\ScaleController.
+    /// </summary>
+    [Export(typeof(ICustomCompose))]
+    [ExportMetadata("name", "TestController")]
+    public class TestController : ICustomCompose
+    {
+        [Import("SystemConfig")]
+        public Dictionary<string, string> SystemConfig { get; set; }
+
+        [Import("Languages")]
+        public Dictionary<string, Hashtable> Languages { get; set; }
+
+        [Import("CheckDog")]
+        public IComposeEvent.ActionReturnParamsEventArgs CheckDog { get; set; }
+    }
+
+    public class AutoScaleTests
+    {
+        [Fact]
+        public void WithNoDongleEveryLicenceCheckFails()
+        {
+            EncryptDog dog = new EncryptDog();
+            Assert.False(dog.DogLogin());
+            Assert.False(dog.CheckFactoryTest());
+            Assert.False(dog.CheckExpiryDate());
+            Assert.Equal("-1", dog.GetExpiryDate());
+
+            List<string> raised = new List<string>();
+            AutoScaleEncrypt encrypt = new AutoScaleEncrypt(30);
+            encrypt.DogLoginFailEvent += o => raised.Add("DogLoginFail");
+            encrypt.DogCheckPassEvent += o => raised.Add("DogCheckPass");
+            encrypt.FactoryTestEvent += o => raised.Add("FactoryTest");
+            encrypt.AutoScaleEncryptDogCheck(false);
+            Assert.Equal(new[] { "DogLoginFail" }, raised);
+        }
+
+        /// <summary>
+        /// The host joins add-in folders to AppDomain.BaseDirectory, which ends in a separator in a
+        /// program but not in the test host; the loader runs in a domain based as a program is.
+        /// </summary>
+        [Fact]
+        public void ControllerLoaderHandsTheSharedObjectsToAnAddInInItsFolder()
+        {
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ComposeParts", "ScaleController");
+            Directory.CreateDirectory(folder);
+            File.Copy(typeof(TestController).Assembly.Location, Path.Combine(folder, "TestController.exe"), true);
+            AppDomain host = AppDomain.CreateDomain("host", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory + Path.DirectorySeparatorChar });
+            try
+            {
+                host.DoCallBack(LoadControllers);
+                Assert.Equal("0 control parts; TestController: config True, languages True, dog True", host.GetData("result"));
+            }
+            finally
+            {
+                AppDomain.Unload(host);
+                Directory.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ComposeParts"), true);
+            }
+        }
+
+        static void LoadControllers()
+        {
+            Dictionary<string, string> config = new Dictionary<string, string> { { "Language", "en-US" } };
+            Dictionary<string, Hashtable> languages = new Dictionary<string, Hashtable> { { "en-US", new Hashtable { { "A0030", "Dongle login failed" } } } };
+            AddInControlParts parts = new AddInControlParts(new[] { @"ComposeParts\ScaleController", @"ComposeParts\Missing" }, config, languages,
+                new Dictionary<string, Hashtable>(), new Dictionary<string, string>(), new List<MenuParamModel>(), args => args[0],
+                new DictionaryEx<string, Hashtable>(), new Dictionary<string, Hashtable>());
+            string result = parts.ext_ControlPartLists.Count() + " control parts";
+            foreach (Lazy<ICustomCompose, IDictionary<string, object>> part in parts.ext_CustomPartLists)
+            {
+                dynamic controller = part.Value;
+                result += "; " + part.Metadata["name"] + ": config " + (controller.SystemConfig == config) + ", languages " + (controller.Languages == languages) + ", dog " + controller.CheckDog(true);
+            }
+            AppDomain.CurrentDomain.SetData("result", result);
+        }
+
+        [Fact]
+        public void MenuRolePartsGiveSettingsLanguagesAndMenuTree()
+        {
+            CompositionContainer container = new CompositionContainer(new TypeCatalog(typeof(MenuRole.AppSettingConfig), typeof(MenuRole.Multilingual), typeof(MenuRole.MenuData)));
+            container.ComposeExportedValue("SystemConfig", new Dictionary<string, string>());
+
+            Dictionary<string, string> settings = container.GetExports<IAppSettingCompose, IDictionary<string, object>>().Single(o => (string)o.Metadata["name"] == "AppSettingConfig").Value.GetAppSettings();
+            Assert.Equal("en-US", settings["Language"]);
+
+            IActionCompose multilingual = container.GetExports<IActionCompose, IDictionary<string, object>>().Single(o => (string)o.Metadata["name"] == "Multilingual").Value;
+            Dictionary<string, Hashtable> languages = multilingual.GetMultilingual();
+            Assert.Equal("Dongle login failed", languages["en-US"]["A0030"]);
+            Assert.Equal("加密狗登录验证失败", languages["zh-CN"]["A0030"]);
+            Dictionary<string, Hashtable> formLanguages = (Dictionary<string, Hashtable>)multilingual.Action(new object[] { 0 });
+            Assert.Equal("MI0509", formLanguages["DBDataClear"]["btnClear"]);
+
+            IActionCompose menuData = container.GetExports<IActionCompose, IDictionary<string, object>>().Single(o => (string)o.Metadata["name"] == "MenuData").Value;
+            List<MenuParamModel> menus = (List<MenuParamModel>)menuData.Action(new object[] { "" });
+            MenuParamModel clear = menus.Single().menuParamModels.Single(o => o.MenuNo == "MI0509");
+            Assert.Equal(MenuType.MenuForm, clear.Type);
+            Assert.Equal(@"ComposeParts\SystemSettings", clear.MenuPath);
+        }
+    }
+}
