@@ -348,6 +348,8 @@ namespace AutoScale
                 // filled above. Anything still unset at this point is passed as it stands.
                 GlobalParams.ControlParts = new AddInControlParts(new string[] { @"ComposeParts\ScaleController" }
                                                                    , GlobalParams.dicConfig, GlobalParams.dicLanguages, GlobalParams.dicFormLanguages, GlobalParams.dicLoginUser, GlobalParams.authList, GlobalParams.SystemRunDog, GlobalParams.dicGlobalEvent, GlobalParams.SystemRealParams);
+                // Reading Value creates the scale controller; the first add-in found is kept.
+                GlobalParams.controllerCompose = GlobalParams.ControlParts.ext_CustomPartLists?.FirstOrDefault()?.Value;
             }
             catch(Exception ex)
             {
