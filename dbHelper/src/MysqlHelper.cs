@@ -1,0 +1,73 @@
+using System.Collections;
+using System.Configuration;
+using System.Data;
+using MySqlConnector;
+
+namespace dbHelper
+{
+    /// <summary>
+    /// MySQL/MariaDB 访问：过程数据库 mixerdatacollection。连接串来自配置文件 connectionStrings 的
+    /// "MySql"；调用方给出的服务器地址(SQL Server 形式，如 127.0.0.1\SQLEXPRESS)取主机部分替换 Server。
+    /// </summary>
+    public class MysqlHelper
+    {
+        private readonly string connectionString;
+
+        public MysqlHelper() : this(null, null)
+        {
+        }
+
+        public MysqlHelper(string connStr, string dbIp)
+        {
+            MySqlConnectionStringBuilder builder = new MySqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["MySql"]?.ConnectionString ?? string.Empty);
+            if (!string.IsNullOrEmpty(dbIp))
+            {
+                builder.Server = dbIp.Split('\\', ',')[0];
+            }
+            connectionString = builder.ConnectionString;
+        }
+
+        public DataSet Query(string sql)
+        {
+            using (MySqlConnection conn = new MySqlConnection(connectionString))
+            using (MySqlDataAdapter adapter = new MySqlDataAdapter(sql, conn))
+            {
+                DataSet ds = new DataSet();
+                adapter.Fill(ds);
+                return ds;
+            }
+        }
+
+        /// <summary>
+        /// 在一个事务中执行全部语句，出错时回滚并抛出
+        /// </summary>
+        public int ExecuteSqlTran(ArrayList sqls)
+        {
+            using (MySqlConnection conn = new MySqlConnection(connectionString))
+            {
+                conn.Open();
+                using (MySqlTransaction tran = conn.BeginTransaction())
+                {
+                    int count = 0;
+                    try
+                    {
+                        foreach (object sql in sqls)
+                        {
+                            using (MySqlCommand cmd = new MySqlCommand(sql.ToString(), conn, tran))
+                            {
+                                count += cmd.ExecuteNonQuery();
+                            }
+                        }
+                        tran.Commit();
+                    }
+                    catch
+                    {
+                        tran.Rollback();
+                        throw;
+                    }
+                    return count;
+                }
+            }
+        }
+    }
+}
