@@ -50,25 +50,18 @@ namespace BackEnd.Tests
             Assert.Equal(new[] { "DogLoginFail" }, raised);
         }
 
-        /// <summary>
-        /// The host joins add-in folders to AppDomain.BaseDirectory, which ends in a separator in a
-        /// program but not in the test host; the loader runs in a domain based as a program is.
-        /// </summary>
         [Fact]
         public void ControllerLoaderHandsTheSharedObjectsToAnAddInInItsFolder()
         {
             string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ComposeParts", "ScaleController");
             Directory.CreateDirectory(folder);
             File.Copy(typeof(TestController).Assembly.Location, Path.Combine(folder, "TestController.exe"), true);
-            AppDomain host = AppDomain.CreateDomain("host", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory + Path.DirectorySeparatorChar });
             try
             {
-                host.DoCallBack(LoadControllers);
-                Assert.Equal("0 control parts; TestController: config True, languages True, dog True", host.GetData("result"));
+                Assert.Equal("0 control parts; TestController: config True, languages True, dog True", ProgramDomain.Run(LoadControllers));
             }
             finally
             {
-                AppDomain.Unload(host);
                 Directory.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ComposeParts"), true);
             }
         }

@@ -1032,9 +1032,9 @@ namespace AutoScale.DAL.AWS
                 {
                     if (pDt.Rows[i][3].ToString() == address)
                     {
-                        ((XmlElement)nodeAddress).SetAttribute("IOName", pDt.Rows[i][0].ToString());
-                        ((XmlElement)nodeAddress).SetAttribute("IOAddress", pDt.Rows[i][1].ToString());
-                        ((XmlElement)nodeAddress).SetAttribute("IOValue", pDt.Rows[i][3].ToString());
+                        ((XmlElement)nodeAddress).SetAttribute("IOName", pDt.Rows[i]["IOName"].ToString());
+                        ((XmlElement)nodeAddress).SetAttribute("IOAddress", pDt.Rows[i][3].ToString());
+                        ((XmlElement)nodeAddress).SetAttribute("IOValue", pDt.Rows[i][2].ToString());
                         nodeGroup.AppendChild(nodeAddress);
                     }
                 }

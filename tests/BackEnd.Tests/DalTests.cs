@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using AutoScale.DAL;
+using AutoScale.DAL.AWS;
+using AutoScale.DAL.MESService;
+using AutoScale.Model;
+using Xunit;
+
+namespace BackEnd.Tests
+{
+    public class DalTests : IDisposable
+    {
+        readonly string wordBank = Common.Mtd.filePathWordBank;
+        readonly string language = Common.Mtd.Language;
+        readonly string ioFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "IO.xml");
+
+        public void Dispose()
+        {
+            Common.Mtd.filePathWordBank = wordBank;
+            Common.Mtd.Language = language;
+            Common.Mtd.CommType = "0";
+            if (Directory.Exists(Path.GetDirectoryName(ioFile)))
+            {
+                Directory.Delete(Path.GetDirectoryName(ioFile), true);
+            }
+        }
+
+        [Fact]
+        public void WordBankLooksUpWordsByLanguage()
+        {
+            D_WordBank_XML words = new D_WordBank_XML();
+            Common.Mtd.Language = "zh-CN";
+            Assert.Equal("数据清理", words.GetLanguageTextByWordCode("MI0509"));
+            Assert.Equal("MI0509", words.GetWordCodeByLanguageText("数据清理"));
+            Common.Mtd.Language = "en-US";
+            Assert.Equal("Data clean-up", words.GetLanguageTextByWordCode("MI0509"));
+            DataRow control = words.GetMultiLanguageWords("DBDataClear").Rows[0];
+            Assert.Equal(new object[] { "btnClear", "Data clean-up", "MI0509" }, control.ItemArray);
+            Assert.Contains(words.GetWordCodeDetail(), o => o.Code == "A0030" && o.LanguageCode == "en-US" && o.LanguageText == "Dongle login failed");
+            Assert.Equal("btnClear", words.GetWordCodeGroupDetail().Single(o => o.GroupName == "DBDataClear").ListWordCodeModels[0].ControlName);
+
+            Assert.Equal("", words.GetLanguageTextByWordCode("NoSuchCode"));
+            Common.Mtd.filePathWordBank = Path.Combine(Path.GetTempPath(), "missing.xml");
+            Assert.Equal("", words.GetLanguageTextByWordCode("MI0509"));
+        }
+
+        static DataTable IOItems(params string[][] rows)
+        {
+            DataTable dt = new DataTable();
+            foreach (string column in new[] { "IOGroup2", "IOGroup3", "IOValue", "IOAddress", "C4", "C5", "C6", "IOName" })
+            {
+                dt.Columns.Add(column);
+            }
+            foreach (string[] row in rows)
+            {
+                dt.Rows.Add("g2", "g3", row[1], row[0], "", "", "", row[2]);
+            }
+            return dt;
+        }
+
+        static DataGridView Grid(DataTable dt)
+        {
+            DataGridView dgv = new DataGridView { AllowUserToAddRows = false };
+            foreach (DataColumn column in dt.Columns)
+            {
+                dgv.Columns.Add(column.ColumnName, column.ColumnName);
+            }
+            foreach (DataRow row in dt.Rows)
+            {
+                dgv.Rows.Add(row.ItemArray);
+            }
+            return dgv;
+        }
+
+        [Fact]
+        public void IOAddressFileIsWrittenUpdatedAndReadBack()
+        {
+            D_Config config = new D_Config();
+            config.WriteDtToXml("Scale", ioFile, IOItems(new[] { "D200", "1.5", "Speed" }), "秤");
+            config.WriteDtToXml("Scale", ioFile, IOItems(new[] { "D200", "9", "Speed" }, new[] { "D202", "2", "Time" }), "秤");
+            config.WriteDtToXml("Mixer", ioFile, IOItems(new[] { "M10", "1", "Run" }), "密炼机");
+
+            XmlDocument doc = new XmlDocument();
+            doc.Load(ioFile);
+            Assert.Equal(new[] { "Speed D200 1.5", "Time D202 2" }, doc.SelectNodes("//IOGroup[@Name='Scale']/Address").Cast<XmlElement>()
+                .Select(a => a.GetAttribute("IOName") + " " + a.GetAttribute("IOAddress") + " " + a.GetAttribute("IOValue")));
+            Assert.Equal("M10", ((XmlElement)doc.SelectSingleNode("//IOGroup[@Name='Mixer']/Address")).GetAttribute("IOAddress"));
+
+            DataGridView edited = Grid(IOItems(new[] { "D202", "7", "Time" }));
+            config.UpdateXml("Scale", ioFile, edited);
+            DataGridView read = Grid(IOItems(new[] { "D200", "", "Speed" }, new[] { "D202", "", "Time" }));
+            config.ReadXmlTodgv("Scale", ioFile, read);
+            Assert.Equal("1.5", read.Rows[0].Cells[2].Value);
+            Assert.Equal("7", read.Rows[1].Cells[2].Value);
+        }
+
+        [Fact]
+        public void ProcessDataIsWrittenToMariaDBAndReadBack()
+        {
+            string workOrder = "WO" + DateTime.Now.Ticks;
+            D_Process process = new D_Process();
+            Assert.True(process.AddProcessDataCollection(new List<ProcessDataCollectionModel>
+            {
+                new ProcessDataCollectionModel { WorkOrderNo = workOrder, Batch = 1, ProcessType = 3, MachineType = 1, AttributeID = "Temp", AttributeName = "温度", AttributeValue = "95.5" },
+                new ProcessDataCollectionModel { WorkOrderNo = workOrder, Batch = 1, ProcessType = 4, MachineType = 1, AttributeID = "Temp", AttributeName = "温度", AttributeValue = "101.0" }
+            }, true));
+            Assert.True(process.AddProcessTypeRecord(new List<ProcessTypeRecordModel>
+            {
+                new ProcessTypeRecordModel { WorkOrderNo = workOrder, Batch = 1, ProcessType = 3, ProcessSN = 1, AttributeGroup = "ProcessTime", AttributeID = "Start", AttributeName = "开始", AttributeValue = "1" }
+            }, true));
+
+            // The first query of D_Rpt_DataCollection.GetCurveValues on its MySQL path.
+            DataTable curve = new dbHelper.MysqlHelper().Query("select ProcessType,AttributeValue,CreateTime from mixerdatacollection.t_mfg_processdatacollection  WHERE WorkOrderNo='" + workOrder + "' and Batch=1 and AttributeID='Temp' order by ID").Tables[0];
+            Assert.Equal(new[] { "3 95.5", "4 101.0" }, curve.AsEnumerable().Select(r => r.Field<int>("ProcessType") + " " + r.Field<string>("AttributeValue")));
+            Assert.True(curve.Rows[0].Field<DateTime>("CreateTime") > DateTime.Now.AddMinutes(-5));
+            DataTable record = new dbHelper.MysqlHelper().Query("select AttributeGroup,AttributeID from t_mfg_processtyperecord where WorkOrderNo='" + workOrder + "'").Tables[0];
+            Assert.Equal(new object[] { "ProcessTime", "Start" }, record.Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void MesClientCallsTheServiceAtItsConfiguredEndpoint()
+        {
+            using (MESService.PCService service = new MESService.PCService("http://127.0.0.1:18731/PCService.asmx/"))
+            {
+                Assert.Equal("OK:C01,WO1|OK:C01,G1,CB1,2026-12-14,WO1,12.5", ProgramDomain.Run(CallMes));
+                Assert.Equal(new[] { "CreateWorkOrderIssue", "CreateFQCPrint" }, service.Requests.Select(r => r.Key));
+            }
+        }
+
+        static void CallMes()
+        {
+            using (PCServiceSoapClient client = new PCServiceSoapClient("PCServiceSoap"))
+            {
+                AppDomain.CurrentDomain.SetData("result", client.CreateWorkOrderIssue("C01", "WO1") + "|" + client.CreateFQCPrint("C01", "G1", "CB1", "2026-12-14", "WO1", 12.5m));
+            }
+        }
+    }
+}

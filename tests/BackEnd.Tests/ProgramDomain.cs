@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+
+namespace BackEnd.Tests
+{
+    /// <summary>
+    /// Runs code in an application domain set up as a program's is: its base directory ends in a
+    /// separator (the host joins add-in folders to it), and only what that code touches is loaded
+    /// (WCF looks through every loaded assembly, and the WPF ones do not load under Mono).
+    /// </summary>
+    static class ProgramDomain
+    {
+        public static object Run(CrossAppDomainDelegate code)
+        {
+            AppDomain domain = AppDomain.CreateDomain("program", null, new AppDomainSetup
+            {
+                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar,
+                ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile
+            });
+            try
+            {
+                domain.DoCallBack(code);
+                return domain.GetData("result");
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+    }
+}
