@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Configuration;
+using System.ServiceModel;
+using System.ServiceModel.Configuration;
 using System.Windows.Forms;
 using System.Xml;
 using AutoScale.DAL;
@@ -122,21 +125,21 @@ namespace BackEnd.Tests
             Assert.Equal(new object[] { "ProcessTime", "Start" }, record.Rows[0].ItemArray);
         }
 
+        /// <summary>
+        /// The endpoint is the one configured under the name PCServiceSoap. The client is built from
+        /// its binding and address: under Mono, WCF finds a configured contract by walking every
+        /// loaded assembly, and fails on AutoScale.exe's WPF types once another test has loaded it.
+        /// </summary>
         [Fact]
         public void MesClientCallsTheServiceAtItsConfiguredEndpoint()
         {
-            using (MESService.PCService service = new MESService.PCService("http://127.0.0.1:18731/PCService.asmx/"))
+            ChannelEndpointElement endpoint = ((ClientSection)ConfigurationManager.GetSection("system.serviceModel/client")).Endpoints.Cast<ChannelEndpointElement>().Single(e => e.Name == "PCServiceSoap");
+            using (MESService.PCService service = new MESService.PCService(endpoint.Address + "/"))
+            using (PCServiceSoapClient client = new PCServiceSoapClient(new BasicHttpBinding(), new EndpointAddress(endpoint.Address)))
             {
-                Assert.Equal("OK:C01,WO1|OK:C01,G1,CB1,2026-12-14,WO1,12.5", ProgramDomain.Run(CallMes));
+                Assert.Equal("OK:C01,WO1", client.CreateWorkOrderIssue("C01", "WO1"));
+                Assert.Equal("OK:C01,G1,CB1,2026-12-14,WO1,12.5", client.CreateFQCPrint("C01", "G1", "CB1", "2026-12-14", "WO1", 12.5m));
                 Assert.Equal(new[] { "CreateWorkOrderIssue", "CreateFQCPrint" }, service.Requests.Select(r => r.Key));
-            }
-        }
-
-        static void CallMes()
-        {
-            using (PCServiceSoapClient client = new PCServiceSoapClient("PCServiceSoap"))
-            {
-                AppDomain.CurrentDomain.SetData("result", client.CreateWorkOrderIssue("C01", "WO1") + "|" + client.CreateFQCPrint("C01", "G1", "CB1", "2026-12-14", "WO1", 12.5m));
             }
         }
     }
