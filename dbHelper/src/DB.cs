@@ -73,11 +73,12 @@ namespace dbHelper
             }
         }
 
-        public int ExecuteNonQuery(string sql)
+        public int ExecuteNonQuery(string sql, params SqlParameter[] parameters)
         {
             using (SqlConnection conn = Open())
             using (SqlCommand cmd = new SqlCommand(sql, conn))
             {
+                cmd.Parameters.AddRange(parameters);
                 return cmd.ExecuteNonQuery();
             }
         }

@@ -8,7 +8,7 @@ using System.Resources;
 
 namespace SystemSettings
 {
-    public partial class FrmTemp : ComponentParts.IFormManageCompose
+    public partial class FrmTemp : Form, ComponentParts.IFormManageCompose
     {
         /// <summary>
         /// 设置
