@@ -12,9 +12,15 @@ using System.Web.Services.Protocols;
 [WebServiceBinding(Name = "WinOAWebServiceSoap", Namespace = "http://tempuri.org/")]
 public class WinOAWebService : SoapHttpClientProtocol
 {
+    /// <summary>
+    /// Read before the base constructor runs: under Mono that constructor can switch the process to the
+    /// web configuration, after which this program's appSettings are no longer seen.
+    /// </summary>
+    private readonly string configuredUrl = ConfigurationManager.AppSettings["WinOAWebServiceUrl"];
+
     public WinOAWebService()
     {
-        Url = ConfigurationManager.AppSettings["WinOAWebServiceUrl"];
+        Url = configuredUrl;
         CookieContainer = new CookieContainer();
     }
 

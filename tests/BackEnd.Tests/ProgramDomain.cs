@@ -5,12 +5,12 @@ namespace BackEnd.Tests
 {
     /// <summary>
     /// Runs code in an application domain set up as a program's is: its base directory ends in a
-    /// separator (the host joins add-in folders to it), and only what that code touches is loaded
-    /// (WCF looks through every loaded assembly, and the WPF ones do not load under Mono).
+    /// separator (the host joins add-in folders to it), and what that code does to the process's
+    /// configuration stays in that domain.
     /// </summary>
     static class ProgramDomain
     {
-        public static object Run(CrossAppDomainDelegate code)
+        public static object Run(CrossAppDomainDelegate code, string file = null)
         {
             AppDomain domain = AppDomain.CreateDomain("program", null, new AppDomainSetup
             {
@@ -19,6 +19,7 @@ namespace BackEnd.Tests
             });
             try
             {
+                domain.SetData("file", file);
                 domain.DoCallBack(code);
                 return domain.GetData("result");
             }
