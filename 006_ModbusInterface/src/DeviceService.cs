@@ -8,7 +8,8 @@ using System.Xml;
 using DeviceServiceEx;
 using DeviceServiceEx.Device;
 using DeviceService;
-using DeviceService.Mobus;
+using FilesOperation;
+using System.IO;
 
 namespace ModbusInterface
 {
@@ -155,6 +156,17 @@ namespace ModbusInterface
                 ms.CustomFunCodeRefreshWOEvent += new mbtServer.ParamEventArgs3(CustomFunCodeRefreshWO);
                 ms.RunSocketServer();
 
+                // The PLC, its groups and points come from XML\<DeviceServiceName>.xml; the PLC is
+                // scanned over the Fatek protocol when CommType is 0.
+                xmlFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XML", DeviceServiceName + ".xml");
+                dsm = LoadDeviceService();
+                blWO.ListChanged += blWO_ListChanged;
+                if (CommType == 0)
+                {
+                    ScanThread = new Thread(StartScan0) { IsBackground = true };
+                    ScanThread.Start();
+                }
+
             }
             catch
             {
@@ -165,6 +177,27 @@ namespace ModbusInterface
         }
 
 
+
+        /// <summary>
+        /// Root: Name, IP, Port, StationNo; IOGroup: Name, IOAddress, Length, IOType (M or D), ScanType;
+        /// Address: IOName, IOAddress, ModbusAddress, FunctionCode, DataType, Decimals, ClientHandle.
+        /// </summary>
+        private DeviceServiceModel LoadDeviceService()
+        {
+            xd.Load(xmlFilePath);
+            XmlElement root = xd.DocumentElement;
+            DeviceServiceModel model = new DeviceServiceModel { Name = root.GetAttribute("Name"), IP = root.GetAttribute("IP"), Port = root.GetAttribute("Port"), StationNo = root.GetAttribute("StationNo"), ListDeviceGroup = new List<DeviceGroupModel>() };
+            foreach (XmlElement group in root.SelectNodes("IOGroup"))
+            {
+                DeviceGroupModel groupModel = new DeviceGroupModel { Name = group.GetAttribute("Name"), IO_Address = group.GetAttribute("IOAddress"), Length = int.Parse(group.GetAttribute("Length")), IOType = group.GetAttribute("IOType"), ScanType = group.GetAttribute("ScanType"), ListDevice = new List<DeviceModel>() };
+                foreach (XmlElement address in group.SelectNodes("Address"))
+                {
+                    groupModel.ListDevice.Add(new DeviceModel { Title = address.GetAttribute("IOName"), IO_Address = address.GetAttribute("IOAddress"), ModbusAddress = address.GetAttribute("ModbusAddress"), FunctionCode = address.GetAttribute("FunctionCode"), DataType = address.GetAttribute("DataType"), Decimals = int.Parse(address.GetAttribute("Decimals")), ClientHandle = address.GetAttribute("ClientHandle") });
+                }
+                model.ListDeviceGroup.Add(groupModel);
+            }
+            return model;
+        }
 
         private void blWO_ListChanged(object sender, ListChangedEventArgs e)
         {
