@@ -61,16 +61,16 @@ namespace FilesOperation
         }
 
         /// <summary>
-        /// 写过程日志，每行一条
+        /// 写过程日志，每行一条；不给文件名时以日志类别为文件名
         /// </summary>
-        public void WriteReadmeLog(IList texts, LogType type, string fileName)
+        public void WriteReadmeLog(IList texts, LogType type, string fileName = null)
         {
             StringBuilder sb = new StringBuilder();
             foreach (object text in texts)
             {
                 sb.AppendLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " [" + type + "] " + text);
             }
-            Write(Path.Combine("Readme", fileName), sb.ToString());
+            Write(Path.Combine("Readme", fileName ?? type.ToString()), sb.ToString());
         }
 
         /// <summary>

@@ -50,9 +50,9 @@ namespace dbHelper
         /// <summary>
         /// 第一个带列的结果集；没有时为空表
         /// </summary>
-        public DataTable ExecuteDataTable(string sql)
+        public DataTable ExecuteDataTable(string sql, params SqlParameter[] parameters)
         {
-            foreach (DataTable table in Query(sql).Tables)
+            foreach (DataTable table in Query(sql, parameters).Tables)
             {
                 if (table.Columns.Count > 0)
                 {
@@ -62,11 +62,12 @@ namespace dbHelper
             return new DataTable();
         }
 
-        public DataSet Query(string sql)
+        public DataSet Query(string sql, params SqlParameter[] parameters)
         {
             using (SqlConnection conn = Open())
             using (SqlDataAdapter adapter = new SqlDataAdapter(sql, conn))
             {
+                adapter.SelectCommand.Parameters.AddRange(parameters);
                 DataSet ds = new DataSet();
                 adapter.Fill(ds);
                 return ds;
@@ -86,11 +87,12 @@ namespace dbHelper
         /// <summary>
         /// 第一行第一列；没有行时为 null，DBNull 原样返回
         /// </summary>
-        public object ExecuteScalar(string sql)
+        public object ExecuteScalar(string sql, params SqlParameter[] parameters)
         {
             using (SqlConnection conn = Open())
             using (SqlCommand cmd = new SqlCommand(sql, conn))
             {
+                cmd.Parameters.AddRange(parameters);
                 return cmd.ExecuteScalar();
             }
         }

@@ -56,9 +56,10 @@ namespace BackEnd.Tests
             string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ComposeParts", "ScaleController");
             Directory.CreateDirectory(folder);
             File.Copy(typeof(TestController).Assembly.Location, Path.Combine(folder, "TestController.exe"), true);
+            File.Copy(typeof(ControllerLib.Business.Component.CustomMachine).Assembly.Location, Path.Combine(folder, "ControllerLib.Business.exe"), true);
             try
             {
-                Assert.Equal("0 control parts; TestController: config True, languages True, dog True", ProgramDomain.Run(LoadControllers));
+                Assert.Equal("0 control parts; CustomMachine: ControllerLib.Business.Component.CustomMachine; TestController: config True, languages True, dog True", ProgramDomain.Run(LoadControllers));
             }
             finally
             {
@@ -74,10 +75,10 @@ namespace BackEnd.Tests
                 new Dictionary<string, Hashtable>(), new Dictionary<string, string>(), new List<MenuParamModel>(), args => args[0],
                 new DictionaryEx<string, Hashtable>(), new Dictionary<string, Hashtable>());
             string result = parts.ext_ControlPartLists.Count() + " control parts";
-            foreach (Lazy<ICustomCompose, IDictionary<string, object>> part in parts.ext_CustomPartLists)
+            foreach (Lazy<ICustomCompose, IDictionary<string, object>> part in parts.ext_CustomPartLists.OrderBy(p => (string)p.Metadata["name"]))
             {
                 dynamic controller = part.Value;
-                result += "; " + part.Metadata["name"] + ": config " + (controller.SystemConfig == config) + ", languages " + (controller.Languages == languages) + ", dog " + controller.CheckDog(true);
+                result += "; " + part.Metadata["name"] + ": " + (controller is TestController ? "config " + (controller.SystemConfig == config) + ", languages " + (controller.Languages == languages) + ", dog " + controller.CheckDog(true) : controller.GetType().FullName);
             }
             AppDomain.CurrentDomain.SetData("result", result);
         }

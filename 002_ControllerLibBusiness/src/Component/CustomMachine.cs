@@ -12,7 +12,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
-using static Common.Log;
+using static FilesOperation.Log;
 
 namespace ControllerLib.Business.Component
 {
@@ -491,10 +491,13 @@ namespace ControllerLib.Business.Component
                 {
 
 
-                    // Returned immediately, before the worker runs. Because the worker may still
-                    // raise UpdateBatch, the caller can get the value from before an EndBatch
-                    // increase.
+                    // Worked out before the worker starts, so the caller gets the final value.
                     int UpdateBatch = work.CurrentBatch;
+                    //更新作作业完成数量
+                    if (WorkOrderEnd && EndBatch > work.CurrentBatch)
+                    {
+                        UpdateBatch = EndBatch;
+                    }
 
 
                     using (BackgroundWorker bwBackWorker = new BackgroundWorker())
@@ -503,31 +506,28 @@ namespace ControllerLib.Business.Component
                         {
                             try
                             {
-                                if (WorkOrderEnd)
-                                {
-                                    //更新作作业完成数量
-                                    if (EndBatch > work.CurrentBatch)
-                                    {
-                                        UpdateBatch = EndBatch;
-                                    }
-                                    work.Batch = UpdateBatch;
-                                }
-
-                                // The target batch is rewritten whether or not the order has
-                                // ended. Each scale formula is then synchronised to the same
-                                // value.
+                                // The planned batch count changes only when the order ends; the
+                                // finished count follows every call. Each scale formula is
+                                // synchronised to the same values.
                                 work.TargetBatch = UpdateBatch;
-
-                                // This is touched on a background thread with no lock, so readers
-                                // of CurrentWorkOrder can see the change late.
-                                if (CurrentWorkOrder.WorkOrderNo == work.WorkOrderNo)
-                                {
-                                    CurrentWorkOrder.Batch = UpdateBatch;
-                                }
                                 if (work.ScaleFormulaModels != null)
                                 {
-                                    work.ScaleFormulaModels.ForEach(fb => fb.Batch = UpdateBatch);
                                     work.ScaleFormulaModels.ForEach(fb => fb.TargetBatch = UpdateBatch);
+                                }
+                                if (WorkOrderEnd)
+                                {
+                                    work.Batch = UpdateBatch;
+                                    if (work.ScaleFormulaModels != null)
+                                    {
+                                        work.ScaleFormulaModels.ForEach(fb => fb.Batch = UpdateBatch);
+                                    }
+
+                                    // This is touched on a background thread with no lock, so readers
+                                    // of CurrentWorkOrder can see the change late.
+                                    if (CurrentWorkOrder.WorkOrderNo == work.WorkOrderNo)
+                                    {
+                                        CurrentWorkOrder.Batch = UpdateBatch;
+                                    }
                                 }
 
                             }

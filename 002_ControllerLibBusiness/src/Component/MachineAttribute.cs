@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using CommonControl;
 using ControllerLib.Business.Enum;
-using static ControllerLib.Business.Component.AttributeNotify;
+using ControllerLib.Business.Component.AttributeNotify;
 using ControllerModel;
 
 namespace ControllerLib.Business.Component
