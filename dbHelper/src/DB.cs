@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Configuration;
 using System.Data;
+using System.Data.Common;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 
@@ -103,15 +104,27 @@ namespace dbHelper
         public int ExecuteSqlTran(IList sqls)
         {
             using (SqlConnection conn = Open())
-            using (SqlTransaction tran = conn.BeginTransaction())
+            {
+                return RunInTransaction(conn, sqls);
+            }
+        }
+
+        /// <summary>
+        /// 在已打开的连接上以一个事务执行全部语句，出错时回滚并抛出
+        /// </summary>
+        internal static int RunInTransaction(DbConnection conn, IList sqls)
+        {
+            using (DbTransaction tran = conn.BeginTransaction())
             {
                 int count = 0;
                 try
                 {
                     foreach (object sql in sqls)
                     {
-                        using (SqlCommand cmd = new SqlCommand(sql.ToString(), conn, tran))
+                        using (DbCommand cmd = conn.CreateCommand())
                         {
+                            cmd.Transaction = tran;
+                            cmd.CommandText = sql.ToString();
                             count += cmd.ExecuteNonQuery();
                         }
                     }

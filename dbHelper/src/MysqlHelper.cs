@@ -46,27 +46,7 @@ namespace dbHelper
             using (MySqlConnection conn = new MySqlConnection(connectionString))
             {
                 conn.Open();
-                using (MySqlTransaction tran = conn.BeginTransaction())
-                {
-                    int count = 0;
-                    try
-                    {
-                        foreach (object sql in sqls)
-                        {
-                            using (MySqlCommand cmd = new MySqlCommand(sql.ToString(), conn, tran))
-                            {
-                                count += cmd.ExecuteNonQuery();
-                            }
-                        }
-                        tran.Commit();
-                    }
-                    catch
-                    {
-                        tran.Rollback();
-                        throw;
-                    }
-                    return count;
-                }
+                return DB.RunInTransaction(conn, sqls);
             }
         }
     }
