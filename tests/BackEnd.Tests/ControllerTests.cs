@@ -74,11 +74,11 @@ namespace BackEnd.Tests
             Assert.Equal(("WO1", 3), (workOrderNo, currentBatch));
 
             Assert.Equal(3, machine.UpdateWorkOrderBatch(false));
-            WaitFor(() => order.TargetBatch == 3);
+            WaitFor(() => order.ScaleFormulaModels[0].TargetBatch == 3);
             Assert.Equal((10, 3, 10, 3), (order.Batch, order.TargetBatch, order.ScaleFormulaModels[0].Batch, order.ScaleFormulaModels[0].TargetBatch));
 
             Assert.Equal(8, machine.UpdateWorkOrderBatch(true, 8));
-            WaitFor(() => order.Batch == 8);
+            WaitFor(() => order.ScaleFormulaModels[0].Batch == 8);
             Assert.Equal((8, 8, 8, 8), (order.Batch, order.TargetBatch, order.ScaleFormulaModels[0].Batch, order.ScaleFormulaModels[0].TargetBatch));
         }
 
