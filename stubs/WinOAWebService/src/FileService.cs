@@ -10,92 +10,24 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Text;
 using System.Threading;
 using System.Xml;
 
 namespace OAFileService
 {
-    public class FileService : IDisposable
+    public class FileService : Stubs.SoapService
     {
-        private const string Ns = "http://tempuri.org/";
-        private readonly HttpListener listener = new HttpListener();
         private readonly string root;
         private readonly long maxLength;
         private readonly Dictionary<string, string> sessionFiles = new Dictionary<string, string>();
 
         /// <param name="prefix">for example http://127.0.0.1:8732/WinOAWebService.asmx/</param>
-        public FileService(string prefix, string root, long maxLength)
+        public FileService(string prefix, string root, long maxLength) : base(prefix)
         {
             this.root = Path.GetFullPath(root);
             this.maxLength = maxLength;
             Directory.CreateDirectory(this.root);
-            listener.Prefixes.Add(prefix);
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        private void Serve()
-        {
-            while (listener.IsListening)
-            {
-                try
-                {
-                    Answer(listener.GetContext());
-                }
-                catch (HttpListenerException)
-                {
-                    return;
-                }
-                catch (ObjectDisposedException)
-                {
-                    return;
-                }
-            }
-        }
-
-        private void Answer(HttpListenerContext context)
-        {
-            string session = context.Request.Cookies["OASession"]?.Value;
-            if (session == null)
-            {
-                session = Guid.NewGuid().ToString("N");
-                context.Response.SetCookie(new Cookie("OASession", session, "/"));
-            }
-            XmlDocument request = new XmlDocument();
-            request.Load(context.Request.InputStream);
-            XmlNamespaceManager ns = new XmlNamespaceManager(request.NameTable);
-            ns.AddNamespace("s", "http://schemas.xmlsoap.org/soap/envelope/");
-            XmlElement operation = (XmlElement)request.SelectSingleNode("/s:Envelope/s:Body/*", ns);
-            string result;
-            try
-            {
-                result = Run(operation.LocalName, operation, session);
-            }
-            catch (Exception ex)
-            {
-                result = ex.Message;
-            }
-            string body = "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>"
-                + "<" + operation.LocalName + "Response xmlns=\"" + Ns + "\"><" + operation.LocalName + "Result>" + System.Security.SecurityElement.Escape(result)
-                + "</" + operation.LocalName + "Result></" + operation.LocalName + "Response></soap:Body></soap:Envelope>";
-            byte[] bytes = Encoding.UTF8.GetBytes(body);
-            context.Response.ContentType = "text/xml; charset=utf-8";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
-        }
-
-        private static string Arg(XmlElement operation, string name)
-        {
-            foreach (XmlNode node in operation.ChildNodes)
-            {
-                if (node.LocalName == name)
-                {
-                    return node.InnerText;
-                }
-            }
-            throw new ArgumentException("missing " + name);
+            Start();
         }
 
         /// <summary>
@@ -111,9 +43,15 @@ namespace OAFileService
             return path;
         }
 
-        private string Run(string name, XmlElement op, string session)
+        protected override string Run(XmlElement op, HttpListenerContext context)
         {
-            switch (name)
+            string session = context.Request.Cookies["OASession"]?.Value;
+            if (session == null)
+            {
+                session = Guid.NewGuid().ToString("N");
+                context.Response.SetCookie(new Cookie("OASession", session, "/"));
+            }
+            switch (op.LocalName)
             {
                 case "CreateBlankFile":
                     return CreateBlank(Path.Combine(Arg(op, "svrTag"), Arg(op, "fileName")), long.Parse(Arg(op, "length")), session);
@@ -129,7 +67,7 @@ namespace OAFileService
                     File.AppendAllText(Path.Combine(root, "UploadFilesInfo.txt"), Arg(op, "srvTag") + "\t" + Arg(op, "fileTitle") + "\t" + Arg(op, "fileSize") + "\t" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + Environment.NewLine);
                     return "SUC";
             }
-            return "unknown operation " + name;
+            return "unknown operation " + op.LocalName;
         }
 
         private string CreateBlank(string relative, long length, string session)
@@ -167,11 +105,6 @@ namespace OAFileService
                 file.Write(data, 0, data.Length);
             }
             return "SUC";
-        }
-
-        public void Dispose()
-        {
-            listener.Close();
         }
     }
 
