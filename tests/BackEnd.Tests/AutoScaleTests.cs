@@ -83,6 +83,32 @@ namespace BackEnd.Tests
             AppDomain.CurrentDomain.SetData("result", result);
         }
 
+        /// <summary>
+        /// Menu MI0509 as AddInFormParts opens it from AutoScale's built ComposeParts\SystemSettings: its
+        /// catalog of that folder's *.exe and its shared values. (AddInFormParts itself also catalogs
+        /// AutoScale.exe, whose WPF types Mono cannot load.)
+        /// </summary>
+        [Fact]
+        public void TheBuildPutsTheDataClearAddInWhereTheMenuOpensIt()
+        {
+            Assert.Equal("MI0509: SystemSettings.DBDataClear, config True, user True, languages True", ProgramDomain.Run(LoadForms));
+        }
+
+        static void LoadForms()
+        {
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "001_AutoScale", "bin", "Debug", "net48", "ComposeParts", "SystemSettings");
+            Dictionary<string, string> config = new Dictionary<string, string> { { "DBIP", "127.0.0.1" } };
+            Dictionary<string, string> user = new Dictionary<string, string>();
+            Dictionary<string, Hashtable> languages = new Dictionary<string, Hashtable>();
+            CompositionContainer container = new CompositionContainer(new DirectoryCatalog(folder, "*.exe"));
+            container.ComposeExportedValue("SystemConfig", config);
+            container.ComposeExportedValue("Languages", languages);
+            container.ComposeExportedValue("LoginUser", user);
+            dynamic form = container.GetExports<IFormManageCompose, IDictionary<string, object>>().Single(p => (string)p.Metadata["name"] == "MI0509").Value;
+            AppDomain.CurrentDomain.SetData("result", "MI0509: " + form.GetType().FullName
+                + ", config " + (form._systemConfig == config) + ", user " + (form._loginUser == user) + ", languages " + (form._languageDic == languages));
+        }
+
         [Fact]
         public void MenuRolePartsGiveSettingsLanguagesAndMenuTree()
         {
