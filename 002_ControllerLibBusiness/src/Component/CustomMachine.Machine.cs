@@ -39,7 +39,7 @@ namespace ControllerLib.Business.Component
         public NList<WorkOrderModel> listWorkOrders { get; } = new NList<WorkOrderModel>();
         public ObservableCollection<WorkOrderModel> ScheduleModels { get; } = new ObservableCollection<WorkOrderModel>();
         public ObservableCollection<BucketStockModel> BucketStockModels { get; } = new ObservableCollection<BucketStockModel>();
-        public WorkOrderModel CurrentWorkOrder { get; set; }
+        public WorkOrderModel CurrentWorkOrder { get; set; } = new WorkOrderModel();
         public SystemState SystemState { get; } = new SystemState();
         public IOpcuaConfig OpcuaConfig { get; set; }
 
@@ -76,13 +76,13 @@ namespace ControllerLib.Business.Component
         }
 
         /// <summary>
-        /// 重新开始：没有当前工单，密炼机复位；reloadSchedule 时重新载入排程
+        /// 重新开始：当前工单为空工单，密炼机复位；reloadSchedule 时重新载入排程
         /// </summary>
         protected virtual void Restart(bool reloadSchedule)
         {
             try
             {
-                CurrentWorkOrder = null;
+                CurrentWorkOrder = new WorkOrderModel();
                 MixerReset();
                 if (reloadSchedule)
                 {

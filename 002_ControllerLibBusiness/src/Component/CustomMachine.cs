@@ -756,6 +756,7 @@ namespace ControllerLib.Business.Component
                     {
                         ZJGroupAlarm.Items.ForEach(v => v.Value = DatabaseConnectionOK);
                         ZJGroupAlarm.AsyncWrite(ZJGroupAlarm.Items.ToArray(), 0);
+                        SystemState.RemoteDatabaseConnection = DatabaseConnectionOK;
                     }
                 }
             }
