@@ -55,15 +55,15 @@ namespace AutoScale
         /// <returns>是否在使用期内</returns>
         public bool CheckExpiryDate()
         {
-            // Checks feature 2. It fails when GetExpDateDays returns a non-OK status or the day
-            // count is exactly zero.
+            // Checks feature 2. It fails when GetExpDateDays returns a non-OK status or no days are
+            // left (zero or a negative count).
             bool result = false;
             try
             {
                 int expDay = -1;
                 if (EncryptDog.GetExpDateDays(2, ref expDay) == EncryptDogStatus.StatusOK)
                 {
-                    if (expDay != 0)
+                    if (expDay > 0)
                     {
                         result = true;
                     }
