@@ -1,7 +1,7 @@
 // Shared by the SOAP stand-ins in stubs/ (MESService, WinOAWebService): an HTTP listener on an address
 // on this machine that takes SOAP 1.1 document/literal requests, hands the body's operation element to
-// Run and answers <Operation>Response/<Operation>Result with the text Run returns (or the message of
-// what it threw).
+// Run and answers <Operation>Response/<Operation>Result with the text Run returns, or a SOAP fault
+// (HTTP 500) whose faultstring is the message of what it threw.
 using System;
 using System.Net;
 using System.Text;
@@ -69,19 +69,19 @@ namespace Stubs
             XmlNamespaceManager ns = new XmlNamespaceManager(request.NameTable);
             ns.AddNamespace("s", "http://schemas.xmlsoap.org/soap/envelope/");
             XmlElement operation = (XmlElement)request.SelectSingleNode("/s:Envelope/s:Body/*", ns);
-            string result;
+            string name = operation.LocalName;
+            string content;
             try
             {
-                result = Run(operation, context);
+                content = "<" + name + "Response xmlns=\"" + Ns + "\"><" + name + "Result>" + System.Security.SecurityElement.Escape(Run(operation, context))
+                    + "</" + name + "Result></" + name + "Response>";
             }
             catch (Exception ex)
             {
-                result = ex.Message;
+                context.Response.StatusCode = 500;
+                content = "<s:Fault><faultcode>s:Server</faultcode><faultstring>" + System.Security.SecurityElement.Escape(ex.Message) + "</faultstring></s:Fault>";
             }
-            string name = operation.LocalName;
-            string body = "<?xml version=\"1.0\" encoding=\"utf-8\"?><s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body>"
-                + "<" + name + "Response xmlns=\"" + Ns + "\"><" + name + "Result>" + System.Security.SecurityElement.Escape(result)
-                + "</" + name + "Result></" + name + "Response></s:Body></s:Envelope>";
+            string body = "<?xml version=\"1.0\" encoding=\"utf-8\"?><s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body>" + content + "</s:Body></s:Envelope>";
             byte[] bytes = Encoding.UTF8.GetBytes(body);
             context.Response.ContentType = "text/xml; charset=utf-8";
             context.Response.ContentLength64 = bytes.Length;

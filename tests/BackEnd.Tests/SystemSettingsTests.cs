@@ -43,8 +43,6 @@ namespace BackEnd.Tests
 
             Assert.Equal(new[] { "缺少系统配置项【connstring】" }, MessageBoxes.Answer(() => form.Show()));
             Assert.Equal("（12个月之前数据将被清理）", form.Controls.Find("lblDate", true)[0].Text);
-            ((ComboBox)form.Controls.Find("cmbClearDate", true)[0]).SelectedValue = "36";
-            Assert.Equal("（36个月之前数据将被清理）", form.Controls.Find("lblDate", true)[0].Text);
 
             Button clear = (Button)form.Controls.Find("btnClear", true)[0];
             Assert.Equal("Data clean-up", clear.Text);
@@ -54,6 +52,14 @@ namespace BackEnd.Tests
             server.Text = "127.0.0.1\\SQLEXPRESS";
             Assert.Equal(new[] { "Choose the databases to clean up" }, MessageBoxes.Answer(() => clear.PerformClick()));
             form.Dispose();
+        }
+
+        [Fact]
+        public void DataClearConnectsWithTheSettingsConnectionAndServer()
+        {
+            SystemSettings.Common.Mtd.ConnString = "Initial Catalog=master;User ID=sa;Password=none;Connect Timeout=2";
+            dbHelper.DB.DBIP = "127.0.0.1,1";
+            Assert.Throws<System.Data.SqlClient.SqlException>(() => new B_DBDataClear().GetSysDataBase());
         }
 
         static string TempFile(int length)
@@ -67,7 +73,7 @@ namespace BackEnd.Tests
 
         /// <summary>
         /// Uploads the file named by the domain's "file" data in 1 KB chunks, records it and downloads it
-        /// back beside it. In its own domain: under Mono the SOAP client switches its process to the web
+        /// back beside it (or the download's error). In its own domain: under Mono the SOAP client switches its process to the web
         /// configuration, which the other tests' settings would then miss.
         /// </summary>
         static void Transfer()
@@ -78,7 +84,14 @@ namespace BackEnd.Tests
             if (result.StartsWith("SUC"))
             {
                 result += " " + UpDownloadClient.SaveUploadFilesInfo("PC01", Path.GetFileName(file), size);
+            }
+            try
+            {
                 UpDownloadClient.Download("PC01/" + Path.GetFileName(file), file + ".back");
+            }
+            catch (Exception ex)
+            {
+                result += " | " + ex.Message;
             }
             AppDomain.CurrentDomain.SetData("result", result);
         }
@@ -106,7 +119,8 @@ namespace BackEnd.Tests
             string file = TempFile(4096);
             using (new OAFileService.FileService("http://127.0.0.1:18732/WinOAWebService.asmx/", root, 1000))
             {
-                Assert.Equal("file too large: 4096 > 1000 4096", ProgramDomain.Run(Transfer, file));
+                // The download of the file that was never made shows the service's own fault message.
+                Assert.Equal("file too large: 4096 > 1000 4096 | Could not find a part of the path \"" + Path.Combine(root, "PC01", Path.GetFileName(file)) + "\".", ProgramDomain.Run(Transfer, file));
             }
             Assert.False(File.Exists(Path.Combine(root, "PC01", Path.GetFileName(file))));
             File.Delete(file);

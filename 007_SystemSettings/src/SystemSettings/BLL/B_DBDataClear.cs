@@ -2,12 +2,14 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
+using AutoScale.DAL.AWS;
 using dbHelper;
+using SystemSettings.Common;
 
 namespace SystemSettings.BLL
 {
     /// <summary>
-    /// 本地 SQL Server 数据库：列表、备份、还原、按月清理数据、收缩文件。服务器为 dbHelper.DB.DBIP。
+    /// 本地 SQL Server 数据库：列表、备份、还原、按月清理数据、收缩文件。连接串为 Mtd.ConnString，服务器为 dbHelper.DB.DBIP。
     /// 出错时抛出，由画面显示。
     /// </summary>
     public class B_DBDataClear
@@ -25,7 +27,7 @@ namespace SystemSettings.BLL
         /// </summary>
         public DataTable GetSysDataBase()
         {
-            return new DB().ExecuteDataTable("select d.name as DBName, f.physical_name as FileName from sys.databases d join sys.master_files f on f.database_id = d.database_id and f.type = 0 where d.database_id > 4 order by d.name");
+            return new DB(Mtd.ConnString, DB.DBIP).ExecuteDataTable("select d.name as DBName, f.physical_name as FileName from sys.databases d join sys.master_files f on f.database_id = d.database_id and f.type = 0 where d.database_id > 4 order by d.name");
         }
 
         /// <summary>
@@ -33,7 +35,7 @@ namespace SystemSettings.BLL
         /// </summary>
         public bool DBBackup(ArrayList dbNames, string folder)
         {
-            DB db = new DB();
+            DB db = new DB(Mtd.ConnString, DB.DBIP);
             foreach (string name in dbNames)
             {
                 db.ExecuteNonQuery("BACKUP DATABASE @name TO DISK = @file WITH INIT", new SqlParameter("@name", name), new SqlParameter("@file", folder + name + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".bak"));
@@ -46,13 +48,13 @@ namespace SystemSettings.BLL
         /// </summary>
         public bool DBRestore(string dbName, string file)
         {
-            new DB().ExecuteNonQuery("USE master; RESTORE DATABASE @name FROM DISK = @file WITH REPLACE", new SqlParameter("@name", dbName), new SqlParameter("@file", file));
+            new DB(Mtd.ConnString, DB.DBIP).ExecuteNonQuery("USE master; RESTORE DATABASE @name FROM DISK = @file WITH REPLACE", new SqlParameter("@name", dbName), new SqlParameter("@file", file));
             return true;
         }
 
         public bool DBDataClear(ArrayList dbNames, int months)
         {
-            DB db = new DB();
+            DB db = new DB(Mtd.ConnString, DB.DBIP);
             foreach (string name in dbNames)
             {
                 db.ExecuteNonQuery("EXEC " + Bracket(name) + ".sys.sp_executesql @clear, N'@months int', @months", new SqlParameter("@clear", ClearSql), new SqlParameter("@months", months));
@@ -65,10 +67,10 @@ namespace SystemSettings.BLL
         /// </summary>
         public bool DBFileClear(ArrayList dbNames)
         {
-            DB db = new DB();
+            D_Config config = new D_Config(Mtd.ConnString, DB.DBIP);
             foreach (string name in dbNames)
             {
-                db.ExecuteNonQuery("EXEC " + Bracket(name) + ".sys.sp_executesql N'DBCC SHRINKDATABASE(0)'");
+                config.ShrinkDataBase(name);
             }
             return true;
         }
