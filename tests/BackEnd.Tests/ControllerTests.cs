@@ -42,6 +42,8 @@ namespace BackEnd.Tests
         {
             OnMixerCallHost();
         }
+
+        public object RemoteDatabaseAlarm => ZJGroupAlarm.Items[0].Value;
     }
 
     public class ControllerTests
@@ -106,7 +108,7 @@ namespace BackEnd.Tests
 
             machine.listWorkOrders.Clear();
 
-            Assert.Null(machine.CurrentWorkOrder);
+            Assert.Null(machine.CurrentWorkOrder.WorkOrderNo);
             Assert.Equal(new[] { "MixerReset" }, machine.Calls);
             Assert.Null(refreshed.Last());
         }
@@ -119,14 +121,15 @@ namespace BackEnd.Tests
         [Fact]
         public void TheCurrentOrderIsPublishedAndARefreshMessageReloadsTheSchedule()
         {
-            Process subscriber = Mosquitto("mosquitto_sub", "-t monitor/json/M/1/CurrentProduction -C 1 -W 15");
+            Process subscriber = Mosquitto("mosquitto_sub", "-t monitor/json/M/1/CurrentProduction -C 3 -W 15");
             Thread.Sleep(500);
             RecordingMachine machine = new RecordingMachine(new Dictionary<string, string> { { "MqttServer", "127.0.0.1:1883" } });
-            machine.CurrentWorkOrder = Order();
 
+            Assert.Equal("{\"WorkOrderNo\":null,\"FormulaNo\":null,\"FormulaName\":null,\"Batch\":0,\"CurrentBatch\":0,\"ShiftNo\":\"A班\"}", subscriber.StandardOutput.ReadLine());
+            machine.CurrentWorkOrder = Order();
             string published = subscriber.StandardOutput.ReadToEnd();
             subscriber.WaitForExit();
-            Assert.Equal("{\"WorkOrderNo\":\"WO1\",\"FormulaNo\":\"F01\",\"FormulaName\":\"胶料\",\"Batch\":10,\"CurrentBatch\":3,\"ShiftNo\":\"A班\"}", published.Trim());
+            Assert.Equal("{\"WorkOrderNo\":\"WO1\",\"FormulaNo\":\"F01\",\"FormulaName\":\"胶料\",\"Batch\":10,\"CurrentBatch\":3,\"ShiftNo\":\"A班\"}", published.Trim().Split('\n').Last());
 
             // The schedule is read from SQL Server, which is not here: the refresh shows as that
             // query's logged failure.
@@ -136,6 +139,19 @@ namespace BackEnd.Tests
             Mosquitto("mosquitto_pub", "-t monitor/json/M/1/Refresh -m RefreshWorkOrderNo").WaitForExit();
             WaitFor(() => refreshes() > before);
             Assert.Equal(before + 1, refreshes());
+        }
+
+        [Fact]
+        public void TheRemoteDatabaseAlarmFollowsTheLink()
+        {
+            Dictionary<string, string> config = new Dictionary<string, string> { { "RemoteDBIP", "203.0.113.1:1433" } };
+            RecordingMachine machine = new RecordingMachine(config);
+            WaitFor(() => true.Equals(machine.RemoteDatabaseAlarm));
+            Assert.Equal(true, machine.RemoteDatabaseAlarm);
+
+            config["RemoteDBIP"] = "127.0.0.1:1433";
+            WaitFor(() => false.Equals(machine.RemoteDatabaseAlarm));
+            Assert.Equal(false, machine.RemoteDatabaseAlarm);
         }
     }
 }
