@@ -48,11 +48,6 @@ public class WinOAWebService : SoapHttpClientProtocol
         return (string)Invoke("UploadFileChunkBytes", new object[] { data, offset })[0];
     }
 
-    public IAsyncResult BeginUploadFileChunkBytes(byte[] data, int offset, AsyncCallback callback, object asyncState)
-    {
-        return BeginInvoke("UploadFileChunkBytes", new object[] { data, offset }, callback, asyncState);
-    }
-
     public string EndUploadFileChunkBytes(IAsyncResult asyncResult)
     {
         return (string)EndInvoke(asyncResult)[0];

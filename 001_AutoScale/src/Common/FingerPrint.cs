@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Management;
 
 namespace AutoScale.Common.Mtd
@@ -10,17 +9,12 @@ namespace AutoScale.Common.Mtd
     public static class FingerPrint
     {
         /// <summary>
-        /// Windows 上读 WMI Win32_ComputerSystemProduct.UUID，其它系统读 /sys/class/dmi/id/product_uuid；
-        /// 读不到时为空字符串
+        /// 读 WMI Win32_ComputerSystemProduct.UUID；读不到时为空字符串
         /// </summary>
         public static string GetUUID()
         {
             try
             {
-                if (Environment.OSVersion.Platform == PlatformID.Unix)
-                {
-                    return File.ReadAllText("/sys/class/dmi/id/product_uuid").Trim().ToUpperInvariant();
-                }
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT UUID FROM Win32_ComputerSystemProduct"))
                 {
                     foreach (ManagementObject mo in searcher.Get())

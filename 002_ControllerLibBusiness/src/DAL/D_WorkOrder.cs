@@ -20,11 +20,6 @@ namespace ControllerDAL
             _db = new dbHelper.DB();
         }
 
-        public D_WorkOrder(string connStr, string dbIp)
-        {
-            _db = new dbHelper.DB(connStr, dbIp);
-        }
-
         #endregion
 
         /// <summary>

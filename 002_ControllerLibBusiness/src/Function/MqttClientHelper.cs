@@ -10,7 +10,7 @@ namespace ControllerLib.Business.Function
     /// <summary>
     /// MQTT 客户端：连接后订阅一个主题，收到的消息以文本通知；发布文本
     /// </summary>
-    public class MqttClientHelper : IDisposable
+    public class MqttClientHelper
     {
         public event Action Connected;
         public event Action Disconnected;
@@ -56,11 +56,6 @@ namespace ControllerLib.Business.Function
         public void Publish(string topic, string payload, MqttQualityOfServiceLevel qos)
         {
             client.PublishStringAsync(topic, payload, qos).Wait();
-        }
-
-        public void Dispose()
-        {
-            client.Dispose();
         }
     }
 }

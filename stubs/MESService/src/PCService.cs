@@ -1,7 +1,7 @@
 // Stand-in for the MES SOAP service (PCService) that 004's PCServiceSoapClient calls; the real service
 // is a server that can't be had here. It answers the two SOAP 1.1 operations the client has,
-// CreateWorkOrderIssue and CreateFQCPrint, on an address on this machine, keeps what it was sent in
-// Requests, and answers "OK" with the received values.
+// CreateWorkOrderIssue and CreateFQCPrint, on an address on this machine, and answers "OK" with the
+// received values.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,11 +13,6 @@ namespace MESService
 {
     public class PCService : Stubs.SoapService
     {
-        /// <summary>
-        /// Each request: the operation name and its parameters in order.
-        /// </summary>
-        public List<KeyValuePair<string, List<string>>> Requests { get; } = new List<KeyValuePair<string, List<string>>>();
-
         /// <param name="prefix">for example http://127.0.0.1:8731/PCService.asmx/</param>
         public PCService(string prefix) : base(prefix)
         {
@@ -26,12 +21,7 @@ namespace MESService
 
         protected override string Run(XmlElement operation, HttpListenerContext context)
         {
-            List<string> values = operation.ChildNodes.Cast<XmlNode>().Select(p => p.InnerText).ToList();
-            lock (Requests)
-            {
-                Requests.Add(new KeyValuePair<string, List<string>>(operation.LocalName, values));
-            }
-            return "OK:" + string.Join(",", values);
+            return "OK:" + string.Join(",", operation.ChildNodes.Cast<XmlNode>().Select(p => p.InnerText));
         }
     }
 

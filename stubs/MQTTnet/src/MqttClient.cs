@@ -1,6 +1,6 @@
 // Stand-in for the MQTTnet client library, which is served only for net8+ and can't load on net48.
 // It holds just the members 002's MqttClientHelper calls and speaks MQTT 3.1.1 over TCP for real:
-// CONNECT/CONNACK, SUBSCRIBE, PUBLISH at QoS 0 both ways, PINGREQ every half keep-alive, DISCONNECT.
+// CONNECT/CONNACK, SUBSCRIBE, PUBLISH at QoS 0 both ways, PINGREQ every half keep-alive.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,9 +15,7 @@ namespace MQTTnet.Protocol
 {
     public enum MqttQualityOfServiceLevel
     {
-        AtMostOnce = 0,
-        AtLeastOnce = 1,
-        ExactlyOnce = 2
+        AtMostOnce = 0
     }
 }
 
@@ -25,7 +23,6 @@ namespace MQTTnet
 {
     public class MqttApplicationMessage
     {
-        public string Topic { get; set; }
         public byte[] PayloadSegment { get; set; }
 
         public string ConvertPayloadToString()
@@ -82,7 +79,6 @@ namespace MQTTnet.Client
 
     public class MqttClientDisconnectedEventArgs : EventArgs
     {
-        public Exception Exception { get; set; }
     }
 
     public class MqttApplicationMessageReceivedEventArgs : EventArgs
@@ -90,13 +86,11 @@ namespace MQTTnet.Client
         public MqttApplicationMessage ApplicationMessage { get; set; }
     }
 
-    public interface IMqttClient : IDisposable
+    public interface IMqttClient
     {
         event Func<MqttClientConnectedEventArgs, Task> ConnectedAsync;
         event Func<MqttClientDisconnectedEventArgs, Task> DisconnectedAsync;
         event Func<MqttApplicationMessageReceivedEventArgs, Task> ApplicationMessageReceivedAsync;
-
-        bool IsConnected { get; }
 
         Task ConnectAsync(MqttClientOptions options, CancellationToken cancellationToken);
 
@@ -116,8 +110,6 @@ namespace MQTTnet.Client
         private Timer keepAlive;
         private readonly object writeLock = new object();
         private int packetId;
-
-        public bool IsConnected { get; private set; }
 
         public Task ConnectAsync(MqttClientOptions options, CancellationToken cancellationToken)
         {
@@ -141,7 +133,6 @@ namespace MQTTnet.Client
                     tcp.Close();
                     throw new IOException("MQTT connection refused" + (ack.Length > 1 ? ", return code " + ack[1] : ""));
                 }
-                IsConnected = true;
                 keepAlive = new Timer(s => Ping(), null, keepAliveSeconds * 500, keepAliveSeconds * 500);
                 new Thread(ReadLoop) { IsBackground = true }.Start();
                 ConnectedAsync?.Invoke(new MqttClientConnectedEventArgs());
@@ -162,10 +153,6 @@ namespace MQTTnet.Client
 
         public Task PublishStringAsync(string topic, string payload, MqttQualityOfServiceLevel qualityOfServiceLevel)
         {
-            if (qualityOfServiceLevel != MqttQualityOfServiceLevel.AtMostOnce)
-            {
-                throw new NotSupportedException("only QoS 0 is sent");
-            }
             List<byte> body = new List<byte>(Utf8(topic));
             body.AddRange(Encoding.UTF8.GetBytes(payload ?? string.Empty));
             Send(0x30, body);
@@ -250,7 +237,6 @@ namespace MQTTnet.Client
 
         private void ReadLoop()
         {
-            Exception error = null;
             try
             {
                 while (true)
@@ -259,51 +245,23 @@ namespace MQTTnet.Client
                     if (type >> 4 == 3)
                     {
                         int topicLength = body[0] << 8 | body[1];
-                        int start = 2 + topicLength + (((type >> 1) & 3) > 0 ? 2 : 0);
-                        byte[] payload = new byte[body.Length - start];
-                        Array.Copy(body, start, payload, 0, payload.Length);
-                        MqttApplicationMessage message = new MqttApplicationMessage { Topic = Encoding.UTF8.GetString(body, 2, topicLength), PayloadSegment = payload };
+                        byte[] payload = new byte[body.Length - 2 - topicLength];
+                        Array.Copy(body, 2 + topicLength, payload, 0, payload.Length);
+                        MqttApplicationMessage message = new MqttApplicationMessage { PayloadSegment = payload };
                         ApplicationMessageReceivedAsync?.Invoke(new MqttApplicationMessageReceivedEventArgs { ApplicationMessage = message });
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                error = ex;
             }
-            bool wasConnected = IsConnected;
-            Close();
-            if (wasConnected)
-            {
-                DisconnectedAsync?.Invoke(new MqttClientDisconnectedEventArgs { Exception = error });
-            }
-        }
-
-        private void Close()
-        {
-            IsConnected = false;
-            keepAlive?.Dispose();
+            keepAlive.Dispose();
             lock (writeLock)
             {
                 stream = null;
             }
-            tcp?.Close();
-        }
-
-        public void Dispose()
-        {
-            if (IsConnected)
-            {
-                IsConnected = false;
-                try
-                {
-                    Send(0xE0, new List<byte>());
-                }
-                catch (Exception)
-                {
-                }
-            }
-            Close();
+            tcp.Close();
+            DisconnectedAsync?.Invoke(new MqttClientDisconnectedEventArgs());
         }
     }
 }

@@ -1,6 +1,6 @@
 // Plain stand-in for the OPC UA client wrapper (Opc.Ua.Reference.Client) through which the scale
 // controller reads and writes the PLC; the OPC UA server commands machines and is not rebuilt here.
-// A group keeps its items and the values last written to them, and talks to no server.
+// A group keeps its items, which hold the values written to them, and talks to no server.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -15,7 +15,6 @@ namespace Opc.Ua.Reference.Client
 
     public class OpcItem
     {
-        public string NodeId { get; set; }
         public object Value { get; set; }
     }
 
@@ -23,22 +22,13 @@ namespace Opc.Ua.Reference.Client
     {
         public List<OpcItem> Items { get; } = new List<OpcItem>();
 
-        /// <summary>
-        /// The values of the last write, by node id.
-        /// </summary>
-        public Dictionary<string, object> Written { get; } = new Dictionary<string, object>();
-
         public OpcGroup(params string[] nodeIds)
         {
-            Items.AddRange(nodeIds.Select(id => new OpcItem { NodeId = id }));
+            Items.AddRange(nodeIds.Select(id => new OpcItem()));
         }
 
         public void AsyncWrite(OpcItem[] items, int transactionId)
         {
-            foreach (OpcItem item in items)
-            {
-                Written[item.NodeId] = item.Value;
-            }
         }
     }
 }
