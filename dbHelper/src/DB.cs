@@ -110,7 +110,7 @@ namespace dbHelper
         }
 
         /// <summary>
-        /// 在已打开的连接上以一个事务执行全部语句，出错时回滚并抛出
+        /// 在已打开的连接上以一个事务执行全部语句(SQL 文本或命令)，出错时回滚并抛出
         /// </summary>
         internal static int RunInTransaction(DbConnection conn, IList sqls)
         {
@@ -121,10 +121,15 @@ namespace dbHelper
                 {
                     foreach (object sql in sqls)
                     {
-                        using (DbCommand cmd = conn.CreateCommand())
+                        // An item is SQL text, or a command that carries its own parameters.
+                        using (DbCommand cmd = sql as DbCommand ?? conn.CreateCommand())
                         {
+                            cmd.Connection = conn;
                             cmd.Transaction = tran;
-                            cmd.CommandText = sql.ToString();
+                            if (!(sql is DbCommand))
+                            {
+                                cmd.CommandText = sql.ToString();
+                            }
                             count += cmd.ExecuteNonQuery();
                         }
                     }

@@ -27,11 +27,12 @@ namespace dbHelper
             connectionString = builder.ConnectionString;
         }
 
-        public DataSet Query(string sql)
+        public DataSet Query(string sql, params MySqlParameter[] parameters)
         {
             using (MySqlConnection conn = new MySqlConnection(connectionString))
             using (MySqlDataAdapter adapter = new MySqlDataAdapter(sql, conn))
             {
+                adapter.SelectCommand.Parameters.AddRange(parameters);
                 DataSet ds = new DataSet();
                 adapter.Fill(ds);
                 return ds;
@@ -39,7 +40,7 @@ namespace dbHelper
         }
 
         /// <summary>
-        /// 在一个事务中执行全部语句，出错时回滚并抛出
+        /// 在一个事务中执行全部语句(SQL 文本，或带参数的 MySqlCommand)，出错时回滚并抛出
         /// </summary>
         public int ExecuteSqlTran(ArrayList sqls)
         {

@@ -121,15 +121,15 @@ namespace BackEnd.Tests
             Assert.True(process.AddProcessDataCollection(new List<ProcessDataCollectionModel>
             {
                 new ProcessDataCollectionModel { WorkOrderNo = workOrder, Batch = 1, ProcessType = 3, MachineType = 1, AttributeID = "Temp", AttributeName = "温度", AttributeValue = "95.5" },
-                new ProcessDataCollectionModel { WorkOrderNo = workOrder, Batch = 1, ProcessType = 4, MachineType = 1, AttributeID = "Temp", AttributeName = "温度", AttributeValue = "101.0" }
+                new ProcessDataCollectionModel { WorkOrderNo = workOrder, Batch = 1, ProcessType = 4, MachineType = 1, AttributeID = "Temp", AttributeName = @"温度\℃", AttributeValue = "101.0" }
             }, true));
             Assert.True(process.AddProcessTypeRecord(new List<ProcessTypeRecordModel>
             {
                 new ProcessTypeRecordModel { WorkOrderNo = workOrder, Batch = 1, ProcessType = 3, ProcessSN = 1, AttributeGroup = "ProcessTime", AttributeID = "Start", AttributeName = "开始", AttributeValue = "1" }
             }, true));
 
-            DataTable curve = MariaDB("select ProcessType,AttributeValue,CreateTime from mixerdatacollection.t_mfg_processdatacollection WHERE WorkOrderNo=@WorkOrderNo and Batch=1 and AttributeID='Temp' order by ID", workOrder);
-            Assert.Equal(new[] { "3 95.5", "4 101.0" }, curve.AsEnumerable().Select(r => r.Field<int>("ProcessType") + " " + r.Field<string>("AttributeValue")));
+            DataTable curve = MariaDB("select ProcessType,AttributeName,AttributeValue,CreateTime from mixerdatacollection.t_mfg_processdatacollection WHERE WorkOrderNo=@WorkOrderNo and Batch=1 and AttributeID='Temp' order by ID", workOrder);
+            Assert.Equal(new[] { "3 温度 95.5", @"4 温度\℃ 101.0" }, curve.AsEnumerable().Select(r => r.Field<int>("ProcessType") + " " + r.Field<string>("AttributeName") + " " + r.Field<string>("AttributeValue")));
             Assert.True(curve.Rows[0].Field<DateTime>("CreateTime") > DateTime.Now.AddMinutes(-5));
             DataTable record = MariaDB("select AttributeGroup,AttributeID from t_mfg_processtyperecord where WorkOrderNo=@WorkOrderNo", workOrder);
             Assert.Equal(new object[] { "ProcessTime", "Start" }, record.Rows[0].ItemArray);

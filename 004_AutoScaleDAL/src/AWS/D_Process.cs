@@ -8,6 +8,7 @@ using System.Data.SqlTypes;
 using AutoScale.Model;
 using AutoScale.Model.AWS;
 using dbHelper;
+using MySqlConnector;
 
 namespace AutoScale.DAL.AWS{
     public class D_Process{
@@ -70,13 +71,12 @@ namespace AutoScale.DAL.AWS{
                 System.Collections.Generic.List<string> li = new System.Collections.Generic.List<string>();
 
                 // Both deletes run in one transaction, so the process row is never removed while
-                // the deletes on t_MFG_FormulaEntry fail, or the other way round. These deletes
-                // use id, but CanDeleteProcess checks formulas by ProcCode.
+                // the delete of its step rows in t_MFG_ProcessEntry fails, or the other way round.
                 sb.AppendFormat("delete from t_MFG_Process where id={0}", pm.id);
                 li.Add(sb.ToString());
                 sb.Clear();
 
-                sb.AppendFormat("delete from t_MFG_FormulaEntry where ProcID={0}", pm.id);
+                sb.AppendFormat("delete from t_MFG_ProcessEntry where ProcID={0}", pm.id);
                 li.Add(sb.ToString());
                 sb.Clear();
 
@@ -323,7 +323,7 @@ namespace AutoScale.DAL.AWS{
                         sb.AppendLine("            ,AttributeValue ");
                         sb.AppendLine("            ,CreateTime) ");
                         sb.AppendLine("      VALUES ");
-                        sb.AppendLine(string.Format("            ('{0}' ", SqlText(pdc.WorkOrderNo)));
+                        sb.AppendLine("            (@WorkOrderNo ");
                         // LineID always comes from Common.Mtd.MachineID, not from the model. The
                         // numeric fields are written unquoted with their default string form, so
                         // the decimal separator of the current culture must be a point.
@@ -331,13 +331,13 @@ namespace AutoScale.DAL.AWS{
                         sb.AppendLine(string.Format("            ,{0} ", pdc.Batch));
                         sb.AppendLine(string.Format("            ,{0} ", pdc.ProcessType));
                         sb.AppendLine(string.Format("            ,{0} ", pdc.MachineType));
-                        sb.AppendLine(string.Format("            ,'{0}' ", SqlText(pdc.AttributeID)));
-                        sb.AppendLine(string.Format("            ,'{0}' ", SqlText(pdc.AttributeName)));
-                        sb.AppendLine(string.Format("            ,'{0}' ", SqlText(pdc.AttributeValue)));
+                        sb.AppendLine("            ,@AttributeID ");
+                        sb.AppendLine("            ,@AttributeName ");
+                        sb.AppendLine("            ,@AttributeValue ");
                         // MySQL stamps CreateTime with its own now(). The SQL Server branches use
                         // either one client time for every row or the server's getdate().
                         sb.AppendLine("            ,now()) ");
-                        hashList.Add(sb.ToString());
+                        hashList.Add(MysqlCommand(sb, pdc.WorkOrderNo, pdc.AttributeID, pdc.AttributeName, pdc.AttributeValue));
                     }
                     // On the MySQL path this returns true whenever no exception is thrown. The SQL
                     // Server paths return whatever ExecuteSqlTran_1 reports.
@@ -474,19 +474,19 @@ namespace AutoScale.DAL.AWS{
                         sb.AppendLine(" AttributeTime,  ");
                         sb.AppendLine(" CreateTime) ");
                         sb.AppendLine(" VALUES ( ");
-                        sb.AppendLine(string.Format(" '{0}' ", SqlText(ptr.WorkOrderNo)));
+                        sb.AppendLine(" @WorkOrderNo ");
                         sb.AppendLine(string.Format(" ,{0} ", ptr.Batch));
                         sb.AppendLine(string.Format(" ,{0} ", ptr.ProcessType));
                         sb.AppendLine(string.Format(" ,{0} ", ptr.ProcessSN));
-                        sb.AppendLine(string.Format(" ,'{0}' ", SqlText(ptr.AttributeGroup)));
-                        sb.AppendLine(string.Format(" ,'{0}' ", SqlText(ptr.AttributeID)));
-                        sb.AppendLine(string.Format(" ,'{0}' ", SqlText(ptr.AttributeName)));
-                        sb.AppendLine(string.Format(" ,'{0}' ", SqlText(ptr.AttributeValue)));
+                        sb.AppendLine(" ,@AttributeGroup ");
+                        sb.AppendLine(" ,@AttributeID ");
+                        sb.AppendLine(" ,@AttributeName ");
+                        sb.AppendLine(" ,@AttributeValue ");
                         // AttributeTime and CreateTime both get the time of the insert on the
                         // database server, not a time carried by the model.
                         sb.AppendLine("            ,now() ");
                         sb.AppendLine("            ,now()) ");
-                        hashList.Add(sb.ToString());
+                        hashList.Add(MysqlCommand(sb, ptr.WorkOrderNo, ptr.AttributeID, ptr.AttributeName, ptr.AttributeValue, ptr.AttributeGroup));
                     }
                     new MysqlHelper().ExecuteSqlTran(hashList);
                     return true;
@@ -808,6 +808,21 @@ namespace AutoScale.DAL.AWS{
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
+        /// <summary>
+        /// The MySQL insert with its text values as parameters @WorkOrderNo, @AttributeID,
+        /// @AttributeName, @AttributeValue and (for process type records) @AttributeGroup; a null
+        /// value is written as '', as SqlText writes it.
+        /// </summary>
+        private static MySqlCommand MysqlCommand(StringBuilder sql, string workOrderNo, string attributeID, string attributeName, string attributeValue, string attributeGroup = null){
+            MySqlCommand cmd = new MySqlCommand(sql.ToString());
+            cmd.Parameters.AddWithValue("@WorkOrderNo", Convert.ToString(workOrderNo));
+            cmd.Parameters.AddWithValue("@AttributeID", Convert.ToString(attributeID));
+            cmd.Parameters.AddWithValue("@AttributeName", Convert.ToString(attributeName));
+            cmd.Parameters.AddWithValue("@AttributeValue", Convert.ToString(attributeValue));
+            cmd.Parameters.AddWithValue("@AttributeGroup", Convert.ToString(attributeGroup));
+            return cmd;
+        }
+
         private static string SqlText(object value){
             // Doubling each single quote keeps a value inside its quoted SQL literal, so O'Brien
             // becomes O''Brien. Convert.ToString turns null into an empty string, so a null value

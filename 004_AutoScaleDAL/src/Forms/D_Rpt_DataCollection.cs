@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using dbHelper;
 using Common;
+using MySqlConnector;
 
 namespace AutoScale.DAL.Forms
 {
@@ -114,8 +115,6 @@ namespace AutoScale.DAL.Forms
 		{
 			try
 			{
-                WorkOrderNo = EscapeSql(WorkOrderNo);
-                sAttributeID = EscapeSql(sAttributeID);
                 Batch = SqlNumber(Batch);
                 string confGrp = "A";
                 string confFilt = "";
@@ -130,8 +129,8 @@ namespace AutoScale.DAL.Forms
                 if (isuserMysql)
                 {
                     sbsql.Append("select ProcessType,AttributeValue,CreateTime from mixerdatacollection.t_mfg_processdatacollection ");
-                    sbsql.AppendFormat(" WHERE WorkOrderNo='{0}' and Batch={1} and AttributeID='{2}' ", WorkOrderNo, Batch, sAttributeID);
-                    DataTable dt1 = dbo.Query( sbsql.ToString()).Tables[0];
+                    sbsql.AppendFormat(" WHERE WorkOrderNo=@WorkOrderNo and Batch={0} and AttributeID=@AttributeID ", Batch);
+                    DataTable dt1 = dbo.Query( sbsql.ToString(), new MySqlParameter("@WorkOrderNo", WorkOrderNo), new MySqlParameter("@AttributeID", sAttributeID)).Tables[0];
 
                     sbsql.Clear();
                     DataTable dt2 = null;
@@ -153,11 +152,11 @@ namespace AutoScale.DAL.Forms
 
                         select new
                         {
-                            ConfigSN = p.Field<string>("ConfigSN"),
+                            ConfigSN = p.Field<int>("ConfigSN"),
                             LanguageText = w.Field<string>("LanguageText")
                         }).ToList();
                         dt2 = new DataTable();
-                        dt2.Columns.Add("ConfigSN");
+                        dt2.Columns.Add("ConfigSN", typeof(int));
                         dt2.Columns.Add("LanguageText");
                         res.ForEach(q =>
                         {
@@ -209,6 +208,8 @@ namespace AutoScale.DAL.Forms
                     return rest;
                 }
 
+                WorkOrderNo = EscapeSql(WorkOrderNo);
+                sAttributeID = EscapeSql(sAttributeID);
                 DataTable dt;
 
                 if (!Mtd.IntegratedDbMode)
