@@ -100,6 +100,26 @@ namespace BackEnd.Tests
             config.ReadXmlTodgv("Scale", ioFile, read);
             Assert.Equal("1.5", read.Rows[0].Cells[2].Value);
             Assert.Equal("7", read.Rows[1].Cells[2].Value);
+            // A group the file does not hold yet leaves the grid as it is.
+            config.ReadXmlTodgv("Mixer2", ioFile, read);
+            config.UpdateXml("Mixer2", ioFile, read);
+            Assert.Equal("7", read.Rows[1].Cells[2].Value);
+
+            // In the other comm mode the points are keyed by ClientHandle.
+            Common.Mtd.CommType = "1";
+            string opcFile = Path.Combine(Path.GetDirectoryName(ioFile), "Opc.xml");
+            DataTable opc = new DataTable();
+            foreach (string column in new[] { "C0", "C1", "ClientHandle", "Value", "ShowMassage" })
+            {
+                opc.Columns.Add(column);
+            }
+            opc.Rows.Add("", "", "H1", "1.5", "Speed");
+            config.WriteDtToXml("Opc", opcFile, opc, "OPC");
+            opc.Rows.Add("", "", "H2", "2", "Time");
+            config.WriteDtToXml("Opc", opcFile, opc, "OPC");
+            doc.Load(opcFile);
+            Assert.Equal(new[] { "Speed H1 1.5", "Time H2 2" }, doc.SelectNodes("//IOGroup[@Name='Opc']/Address").Cast<XmlElement>()
+                .Select(a => a.GetAttribute("IOName") + " " + a.GetAttribute("ClientHandle") + " " + a.GetAttribute("IOValue")));
         }
 
         static DataTable MariaDB(string sql, string workOrder)

@@ -753,14 +753,16 @@ namespace AutoScale.DAL.AWS
                     sqls.Add(sb.ToString());
                     sb.Clear();
                 }
+                _db.ExecuteSqlTran(sqls);
+                // DBCC SHRINKDATABASE cannot run inside a user transaction, so it follows the
+                // committed deletes on its own.
                 if (bF)
                 {
                     sb.AppendFormat(@"DBCC SHRINKDATABASE({0})",
                         "AWS_V5");
-                    sqls.Add(sb.ToString());
+                    _db.ExecuteNonQuery(sb.ToString());
                     sb.Clear();
                 }
-                _db.ExecuteSqlTran(sqls);
             }
             catch
             {
@@ -1030,11 +1032,20 @@ namespace AutoScale.DAL.AWS
                 XmlNode nodeAddress = doc.CreateNode(XmlNodeType.Element, "Address", null);
                 for (int i = 0; i < pDt.Rows.Count; i++)
                 {
-                    if (pDt.Rows[i][3].ToString() == address)
+                    // The key is the column WriteDtToXml looked the address up by: IOAddress
+                    // (column 3) in comm mode 0, else ClientHandle (column 2).
+                    if (Mtd.CommType == "0" && pDt.Rows[i][3].ToString() == address)
                     {
                         ((XmlElement)nodeAddress).SetAttribute("IOName", pDt.Rows[i]["IOName"].ToString());
                         ((XmlElement)nodeAddress).SetAttribute("IOAddress", pDt.Rows[i][3].ToString());
                         ((XmlElement)nodeAddress).SetAttribute("IOValue", pDt.Rows[i][2].ToString());
+                        nodeGroup.AppendChild(nodeAddress);
+                    }
+                    else if (Mtd.CommType != "0" && pDt.Rows[i][2].ToString() == address)
+                    {
+                        ((XmlElement)nodeAddress).SetAttribute("IOName", pDt.Rows[i]["ShowMassage"].ToString());
+                        ((XmlElement)nodeAddress).SetAttribute("ClientHandle", pDt.Rows[i][2].ToString());
+                        ((XmlElement)nodeAddress).SetAttribute("IOValue", pDt.Rows[i]["Value"].ToString());
                         nodeGroup.AppendChild(nodeAddress);
                     }
                 }
@@ -1058,7 +1069,7 @@ namespace AutoScale.DAL.AWS
                 doc.Load(pFilePath);
 
                 //依次选择 
-                foreach (XmlNode xn in doc.SelectSingleNode("//IOGroup[@Name = '" + IOGroup + "']"))
+                foreach (XmlNode xn in doc.SelectNodes("//IOGroup[@Name = '" + IOGroup + "']/*"))
                 {
                     for (int i = 0; i < dgv.Rows.Count; i++)
                     {
@@ -1103,7 +1114,7 @@ namespace AutoScale.DAL.AWS
                     XmlDocument doc = new XmlDocument();
                     doc.Load(pFilePath);
                     //依次选择 
-                    foreach (XmlNode xn in doc.SelectSingleNode("//IOGroup[@Name = '" + IOGroup + "']"))
+                    foreach (XmlNode xn in doc.SelectNodes("//IOGroup[@Name = '" + IOGroup + "']/*"))
                     {
                         for (int i = 0; i < dgv.Rows.Count; i++)
                         {

@@ -225,6 +225,11 @@ namespace AutoScale.DAL.AWS
                     strSql.AppendLine(" update t_BAS_Shifts  ");
                     strSql.AppendLine(" set IsDefault= 0 ");
                     strSql.AppendLine(string.Format(" where [GUID] != '{0}'", SqlStr(ShiftGuid)));
+                    // In the shared database only this site's and machine's other schedules.
+                    if (Mtd.IntegratedDbMode)
+                    {
+                        strSql.AppendLine(string.Format(" and Corp='{0}' and MachineID={1}", Mtd.BU_Code, Mtd.MachineID));
+                    }
                     arrSql.Add(strSql.ToString());
 
                     _db.ExecuteSqlTran_1(arrSql);
@@ -457,6 +462,13 @@ namespace AutoScale.DAL.AWS
                 strSql.AppendLine("	  ,(cast(substring(convert(varchar(20),getdate(),24),0,charindex(':',left(convert(varchar(20),getdate(),24),3))) as int)*60");
                 strSql.AppendLine("	  +cast(substring(right(convert(varchar(20),getdate(),24),5),0,charindex(':',right(convert(varchar(20),getdate(),24),5))) as int) ) ShiftTime ");
                 strSql.AppendLine("	  from [t_BAS_Shifts] t1 ");
+                // Only the schedule in effect, and in the shared database only this site's and
+                // machine's.
+                strSql.AppendLine("	  where t1.IsEffect=1");
+                if (Mtd.IntegratedDbMode)
+                {
+                    strSql.AppendLine(string.Format(" and t1.Corp='{0}' and t1.MachineID={1}", Mtd.BU_Code, Mtd.MachineID));
+                }
                 strSql.AppendLine("	) t1");
                 strSql.AppendLine("	left join [t_BAS_ShiftsEntryHistory] t2");
                 // The bounds are strict, so at the exact start or end minute of a slot no match is
@@ -467,7 +479,8 @@ namespace AutoScale.DAL.AWS
                 // example, at 01:30 (90) the time is also tried as 1530, which falls inside a slot
                 // of 1320-1560 (22:00-02:00).
                 strSql.AppendLine(" on t3.ShiftGuid =t1.[Guid] and t3.StartTimeMinutes < t1.ShiftTime+1440 and t1.ShiftTime+1440 < t3.EndTimeMinutes");
-                return _db.ExecuteScalar(strSql.ToString()).ToString();
+                // With no schedule row the name is empty.
+                return Convert.ToString(_db.ExecuteScalar(strSql.ToString()));
             }
             catch
             {

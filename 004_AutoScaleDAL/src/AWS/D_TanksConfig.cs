@@ -337,22 +337,24 @@ namespace AutoScale.DAL.AWS
             try
             {
                 string s_Str = "";
+                // The tables the reads use: LineInventory's in the shared database, else the
+                // local ones.
                 if (Mtd.IntegratedDbMode)
                 {
-                    s_Str = "";
+                    s_Str = "LineInventory.dbo.";
 
                 }
                 else
                 {
-                    s_Str = "Tanks.";
+                    s_Str = "";
                 }
                 // Grid edits are written back first, so the two updates below see the current
                 // channel-to-tank mapping.
-                _db.SaveDgvChg(string.Format("select id,ChannelType,ChannelNo,BucketID,EditTime,SmallFlag from t_BAS_MachineChannels", s_Str), dt, dgv);
+                _db.SaveDgvChg(string.Format("select id,ChannelType,ChannelNo,BucketID,EditTime,SmallFlag from {0}t_BAS_MachineChannels", s_Str), dt, dgv);
                 StringBuilder sbSql = new StringBuilder();
                 // All channels of this machine are disabled before the enabling step below.
                 // Without this, channels left from an earlier save would stay enabled.
-                sbSql.AppendFormat("update t_BAS_MachineChannels set IsEnabled=0 where MachineID={1}", s_Str,Mtd.MachineID);
+                sbSql.AppendFormat("update {0}t_BAS_MachineChannels set IsEnabled=0 where MachineID={1}", s_Str,Mtd.MachineID);
                 if (Mtd.IntegratedDbMode)
                 {
                     sbSql.AppendLine(string.Format(" and Corp='{0}'", Mtd.BU_Code));
@@ -360,18 +362,18 @@ namespace AutoScale.DAL.AWS
                 _db.ExecuteNonQuery(sbSql.ToString());
                 sbSql.Clear();
 
-                sbSql.AppendFormat("update t_BAS_MachineChannels set IsEnabled=1 from ", s_Str);
+                sbSql.AppendFormat("update {0}t_BAS_MachineChannels set IsEnabled=1 from ", s_Str);
                 // For each channel type and material, only the lowest ChannelNo is re-enabled.
-                // Channels whose tank has no material stay disabled. ChannelNo is compared as
-                // stored, with no cast.
-                sbSql.AppendLine(string.Format("(select ChannelType ct,MIN(ChannelNo) cn from t_BAS_MachineChannels t1 left join t_BAS_Buckets t2 on t1.BucketID=t2.id ",s_Str));
+                // Channels whose tank has no material stay disabled. ChannelNo is compared as a
+                // number, so channel 9 comes before channel 10.
+                sbSql.AppendLine(string.Format("(select ChannelType ct,MIN(CAST(ChannelNo AS int)) cn from {0}t_BAS_MachineChannels t1 left join {0}t_BAS_Buckets t2 on t1.BucketID=t2.id ",s_Str));
                 sbSql.AppendFormat("where MachineID={0} and ISNULL(MaterialNo,'')<>'' ", Mtd.MachineID);
                 if (Mtd.IntegratedDbMode)
                 {
                     sbSql.AppendLine(string.Format(" and t1.Corp='{0}'", Mtd.BU_Code));
                 }
                 sbSql.AppendLine(" group by ChannelType,MaterialNo) t ");
-                sbSql.AppendLine(string.Format(" where MachineID={0} and ChannelType=ct and ChannelNo=cn", Mtd.MachineID));
+                sbSql.AppendLine(string.Format(" where MachineID={0} and ChannelType=ct and CAST(ChannelNo AS int)=cn", Mtd.MachineID));
                 if (Mtd.IntegratedDbMode)
                 {
                     sbSql.AppendLine(string.Format(" and Corp='{0}'", Mtd.BU_Code));
