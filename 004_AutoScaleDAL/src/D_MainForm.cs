@@ -151,6 +151,8 @@ namespace AutoScale.DAL
                         {
                             BSM = new BarcodeScanningModel();
                             int chanType = int.Parse(dr["ChannelType"].ToString());
+                            // A bucket with no channel on this machine (ChannelType 0) is left out.
+                            if (chanType == 0) continue;
                             // A "P" in ScaleType at position ChannelType gives 1, anything else
                             // gives 3. For example, ScaleType "PL" with ChannelType 2 gives 3.
                             chanType = Common.Mtd.ScaleType.Substring(chanType - 1, 1) == "P" ? 1 : 3;
@@ -174,6 +176,7 @@ namespace AutoScale.DAL
 
                             BSM = new BarcodeScanningModel();
                             int chanType = int.Parse(dr["ChannelType"].ToString());
+                            if (chanType == 0) continue;
                             chanType = Common.Mtd.ScaleType.Substring(chanType - 1, 1) == "P" ? 1 : 3;
                             BSM.ChannelType = chanType;
                             BSM.BucketNo = int.Parse(dr["BucketNo"].ToString());
@@ -193,6 +196,7 @@ namespace AutoScale.DAL
                     {
                         BSM = new BarcodeScanningModel();
                         int chanType = int.Parse(dr["ChannelType"].ToString());
+                        if (chanType == 0) continue;
                         chanType = Common.Mtd.ScaleType.Substring(chanType - 1, 1) == "P" ? 1 : 3; //注：由于之前是用1,2在代码中控制放下层或者放上层，所以要用1,3，但DB数据已修改，所以把这里的反过来了
                         BSM.ChannelType = chanType;
                         BSM.BucketNo = int.Parse(dr["BucketNo"].ToString());

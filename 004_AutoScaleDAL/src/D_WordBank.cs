@@ -201,7 +201,7 @@ namespace AutoScale.DAL
         }
         /// <summary>
         /// The returned code becomes a column name in the caller's select. It falls back to zh-CN
-        /// only when the column is missing and the language is blank.
+        /// when the language's column is missing.
         /// </summary>
         public string GetLanguageCode(string LanguageDB, string TableName, string ColumnName)
         {
@@ -212,13 +212,7 @@ namespace AutoScale.DAL
             }
             else
             {
-                // Throws if Mtd.Language is null, because ToString is called on it before the
-                // blank check.
-                strlanguage = Mtd.Language.ToString();
-                if (string.IsNullOrWhiteSpace(strlanguage))
-                {
-                    strlanguage = "zh-CN";
-                }
+                strlanguage = "zh-CN";
             }
             return strlanguage;
         }

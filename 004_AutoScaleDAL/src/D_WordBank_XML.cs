@@ -502,15 +502,15 @@ namespace AutoScale.DAL
                              join w in dtWordBank.AsEnumerable()
                             on a.Field<string>("AlarmMsg").Trim() equals w.Field<string>("WordCode").Trim()
                             into aw
-                             from b in aw
-                             where b.Field<string>("LanguageCode").Trim() == Common.Mtd.Language.Trim()
+                             // An alarm with no text in this language keeps its raw message.
+                             from b in aw.Where(w => w.Field<string>("LanguageCode").Trim() == Common.Mtd.Language.Trim()).DefaultIfEmpty()
                              orderby a.Field<string>("AlarmTime") descending
                              select new
                              {
                                  AlarmGroup = a.Field<string>("AlarmGroup"),
                                  AlarmTime = a.Field<string>("AlarmTime"),
                                  AlarmCode = a.Field<string>("AlarmCode"),
-                                 AlarmMsg = b.Field<string>("LanguageText") == null ? a.Field<string>("AlarmMsg") : b.Field<string>("LanguageText"),
+                                 AlarmMsg = b == null || b.Field<string>("LanguageText") == null ? a.Field<string>("AlarmMsg") : b.Field<string>("LanguageText"),
                                  Notes = a.Field<string>("Notes"),
                              });
 
@@ -656,8 +656,10 @@ namespace AutoScale.DAL
                 // XmlElement and a comment node would fail that cast.
                 xmlSettings.IgnoreComments = true;
 
-                XmlReader xmlFile = XmlReader.Create(AppDomain.CurrentDomain.BaseDirectory + @"\MultiLanguageXml\MultiLanguageWordBank.xml", xmlSettings);
-                xmlDoc.Load(xmlFile);
+                using (XmlReader xmlFile = XmlReader.Create(AppDomain.CurrentDomain.BaseDirectory + @"\MultiLanguageXml\MultiLanguageWordBank.xml", xmlSettings))
+                {
+                    xmlDoc.Load(xmlFile);
+                }
                 foreach (XmlNode xmlNodeWordCode in xmlDoc.DocumentElement.GetElementsByTagName("WordCode"))
                 {
                     XmlElement tmpXmlElementWordCode = (XmlElement)xmlNodeWordCode;
@@ -725,8 +727,10 @@ namespace AutoScale.DAL
                 // Comments must be skipped, because a comment child has null Attributes and the
                 // indexers below would throw.
                 xmlSettings.IgnoreComments = true;
-                XmlReader xmlFile = XmlReader.Create(AppDomain.CurrentDomain.BaseDirectory + @"\MultiLanguageXml\MultiLanguageFormWordMapping.xml", xmlSettings);
-                xmlDoc.Load(xmlFile);
+                using (XmlReader xmlFile = XmlReader.Create(AppDomain.CurrentDomain.BaseDirectory + @"\MultiLanguageXml\MultiLanguageFormWordMapping.xml", xmlSettings))
+                {
+                    xmlDoc.Load(xmlFile);
+                }
 
                 XmlNodeList xmlNodeListForm = xmlDoc.DocumentElement.GetElementsByTagName("Form");
                 if (xmlNodeListForm != null && xmlNodeListForm.Count > 0)

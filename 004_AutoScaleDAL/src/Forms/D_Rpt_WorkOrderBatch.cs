@@ -104,9 +104,9 @@ namespace AutoScale.DAL.Forms
                     // In the shared database, barcodes and weighings are limited to this site and
                     // machine.
                     sb.AppendLine(string.Format("     where Corp='{0}' and MachineID={1}", Common.Mtd.BU_Code, Common.Mtd.MachineID));
-                    // Here the date range is skipped whenever an order number or formula code is
-                    // given.
-                    if (string.IsNullOrWhiteSpace(WorkOrderNo) && string.IsNullOrWhiteSpace(FormulaCode))
+                    // As above, the date range is skipped whenever an order number, formula code or
+                    // formula name is given.
+                    if (string.IsNullOrWhiteSpace(WorkOrderNo) && string.IsNullOrWhiteSpace(FormulaCode) && string.IsNullOrWhiteSpace(FormulaName))
                     {
                         sb.AppendLine(string.Format("   and CreateTime >= '{0}' and CreateTime <= '{1}'", strFrom.ToString(), strTo.ToString()));
                     }
@@ -122,7 +122,7 @@ namespace AutoScale.DAL.Forms
                     sb.AppendLine(" ) t4 on t1.WorkOrderNo = t4.WorkOrderNo ");
                     sb.AppendLine(" left join (select sum(MaterialWeight) MaterialTotalWeight,WorkOrderNo from [t_MFG_WorkOrderFormula] ");
                     sb.AppendLine(" group by WorkOrderNo) t5 on t1.WorkOrderNo=t5.WorkOrderNo ");
-                    // In this branch only the order number and formula code filter the result.
+                    // Only the first present filter opens the WHERE. The rest are added with AND.
                     if (!string.IsNullOrWhiteSpace(WorkOrderNo))
                     {
                         sb.AppendFormat(" where t1.WorkOrderNo like '%{0}%'", WorkOrderNo);
@@ -130,10 +130,22 @@ namespace AutoScale.DAL.Forms
                         {
                             sb.AppendFormat(" and t3.FormulaCode like '%{0}%'", FormulaCode);
                         }
+                        if (!string.IsNullOrWhiteSpace(FormulaName))
+                        {
+                            sb.AppendFormat(" and t3.FormulaName like '%{0}%'", FormulaName);
+                        }
                     }
                     else if (!string.IsNullOrWhiteSpace(FormulaCode))
                     {
                         sb.AppendFormat(" where t3.FormulaCode like '%{0}%'", FormulaCode);
+                        if (!string.IsNullOrWhiteSpace(FormulaName))
+                        {
+                            sb.AppendFormat(" and t3.FormulaName like '%{0}%'", FormulaName);
+                        }
+                    }
+                    else if (!string.IsNullOrWhiteSpace(FormulaName))
+                    {
+                        sb.AppendFormat(" where t3.FormulaName like '%{0}%'", FormulaName);
                     }
                 }
                 #endregion
@@ -633,7 +645,7 @@ namespace AutoScale.DAL.Forms
                     {
                         // Condition holds a ConfigSN from config group B. It is replaced by that
                         // row's word code, or blanked when no row matches.
-                        DataRow[] rows = dt_Condition.Select(string.Format("ConfigSN={0}", dr["Condition"].ToString()));
+                        DataRow[] rows = dt_Condition.AsEnumerable().Where(c => c["ConfigSN"].ToString() == dr["Condition"].ToString()).ToArray();
                         if (rows.Length > 0)
                         {
                             dr["Condition"] = rows[0]["LanguageWordCode"].ToString();
@@ -900,7 +912,7 @@ namespace AutoScale.DAL.Forms
                 {
                     // Condition is looked up as a group B ConfigSN, and unmatched values are
                     // blanked.
-                    DataRow[] rows = dt_Condition.Select(string.Format("ConfigSN={0}", dr["Condition"].ToString()));
+                    DataRow[] rows = dt_Condition.AsEnumerable().Where(c => c["ConfigSN"].ToString() == dr["Condition"].ToString()).ToArray();
                     if (rows.Length > 0)
                     {
                         dr["Condition"] = rows[0]["LanguageWordCode"].ToString();
@@ -1130,11 +1142,16 @@ namespace AutoScale.DAL.Forms
                                     SELECT top(1) [AttributeTime]
                                     FROM [PMS].[dbo].[t_MFG_ProcessTypeRecord]
                                     where Corp='{2}' and  MachineID={3} and  WorkOrderNo='{0}' and Batch={1}
-                                    and AttributeGroup='ProcessTime' and AttributeID='Start'
+                                    and AttributeGroup='ProcessTime' and AttributeID='End'
                                     ", pWorkOrderNo, pBatch, Common.Mtd.BU_Code, Common.Mtd.MachineID);
+                        // The mixing steps, as for the start above.
                         if (Common.Mtd.UseHighMixerControl)
                         {
-                            sb.AppendLine(" and ProcessType not in (select ConfigSN from t_MFG_ProcessConfig where ConfigGroup='H' and ConfigCode in ('L0','L1'))");
+                            sb.AppendLine(" and ProcessType in (24)");
+                        }
+                        else
+                        {
+                            sb.AppendLine(" and ProcessType in (4,5,6)");
                         }
                         sb.AppendLine(" order by ProcessSN desc,AttributeTime desc");
                     }
@@ -1203,7 +1220,7 @@ namespace AutoScale.DAL.Forms
                     sb.AppendFormat(@"
                               select t1.WorkOrderNo,t1.LineID,t5.FormulaCode,t5.FormulaName,t4.Batch
 	                            ,t2.MaterialNo,t3.PartName MaterialName,t2.MaterialWeight SettingValue,t4.WeighingValue,
-	                            (t4.WeighingValue-t2.MaterialWeight) ErrorValue,(t4.WeighingValue-t2.MaterialWeight)/t2.MaterialWeight * 100 ErrorRate,t4.WeighTime
+	                            (t4.WeighingValue-t2.MaterialWeight) ErrorValue,(t4.WeighingValue-t2.MaterialWeight)/NULLIF(t2.MaterialWeight,0) * 100 ErrorRate,t4.WeighTime
 	                            ,t4.ScaleNo,t4.StartTime,t4.HighSpeedTime,t4.LowSpeedTime 
 	                            from t_MFG_WorkOrder t1
 	                            left join t_MFG_WorkOrderFormula t2
@@ -1222,7 +1239,7 @@ namespace AutoScale.DAL.Forms
                     sb.AppendFormat(@"
                               select t1.WorkOrderNo,t1.LineID,t5.FormulaCode,t5.FormulaName,t4.Batch
 	                            ,t2.MaterialNo,t3.PartName MaterialName,t2.MaterialWeight SettingValue,t4.WeighingValue,
-	                            (t4.WeighingValue-t2.MaterialWeight) ErrorValue,(t4.WeighingValue-t2.MaterialWeight)/t2.MaterialWeight * 100 ErrorRate,t4.WeighTime
+	                            (t4.WeighingValue-t2.MaterialWeight) ErrorValue,(t4.WeighingValue-t2.MaterialWeight)/NULLIF(t2.MaterialWeight,0) * 100 ErrorRate,t4.WeighTime
 	                            ,t4.ScaleNo,t4.StartTime,t4.HighSpeedTime,t4.LowSpeedTime 
 	                            from t_MFG_WorkOrder t1
 	                            left join t_MFG_WorkOrderFormula t2
@@ -1232,9 +1249,9 @@ namespace AutoScale.DAL.Forms
 	                            left join [PMS].[dbo].[t_MFG_ZWeighingRecord] t4
 	                            on  t1.WorkOrderNo=t4.WorkOrderNo and t2.MaterialNo=t4.MaterialNo and t2.ScaleNo=t4.ScaleNo and t2.StepNo=t4.StepNo
                                 left join t_MFG_Formula t5 on t1.FormulaGUID=t5.GUID
-	                            where t1.WorkOrderNo='{0}' and t4.IsValid=1
+	                            where t1.WorkOrderNo='{0}' and t4.IsValid=1 and t4.Corp='{1}' and t4.MachineID={2}
                                 order by t4.Batch
-                            ", pWorkOrderNo);
+                            ", pWorkOrderNo, Common.Mtd.BU_Code, Common.Mtd.MachineID);
                 }
                 #endregion
                 return db.ExecuteDataTable(sb.ToString());
@@ -1281,14 +1298,14 @@ namespace AutoScale.DAL.Forms
 	                          set @wo = '{0}'
 	                          select t5.WorkOrderNo,t5.LineID,t6.FormulaCode,t6.FormulaName,t1.Batch
 	                        ,t1.[AlarmTime] ,t1.AlarmMsg ,t2.LanguageWordCode AlarmGroup
-                              FROM (select * from [PMS].[dbo].[t_SYS_ZAlarmLog] where MachineID={1} and WorkOrderNo=@wo) t1
+                              FROM (select * from [PMS].[dbo].[t_SYS_ZAlarmLog] where Corp='{2}' and MachineID={1} and WorkOrderNo=@wo) t1
                               left join (select WordCode,LanguageWordCode from [t_SYS_WordBank] where WordGroup='AlarmGroup')
 	                           t2 on t1.AlarmGroup=t2.WordCode
 	                          left join (select WorkOrderNo,LineID,FormulaGUID from t_MFG_WorkOrder where WorkOrderNo=@wo
 	                          ) t5 on t1.WorkOrderNo=t5.WorkOrderNo
 	                          left join t_MFG_Formula t6 on t5.FormulaGUID=t6.GUID
                               where t1.WorkOrderNo = @wo
-                        ", pWorkOrderNo, Common.Mtd.MachineID);
+                        ", pWorkOrderNo, Common.Mtd.MachineID, Common.Mtd.BU_Code);
                 }
                 #region 訊息內容、警報類型從多國語系詞庫轉出
                 // Uses the cached word bank when present. Otherwise it reads the XML file into a
@@ -1609,7 +1626,7 @@ namespace AutoScale.DAL.Forms
                 {
                     // Condition takes two lookups: ConfigSN to word code, then word code to text.
                     // Anything unmatched becomes empty.
-                    DataRow[] rows = dt_Condition.Select(string.Format("ConfigSN={0}", dr["Condition"].ToString()));
+                    DataRow[] rows = dt_Condition.AsEnumerable().Where(c => c["ConfigSN"].ToString() == dr["Condition"].ToString()).ToArray();
                     if (rows.Length > 0)
                     {
                         DataRow[] rowss = _dtML.Select(string.Format("WordCode='{0}' and LanguageCode='{1}'", rows[0]["LanguageWordCode"].ToString(), Common.Mtd.Language));
