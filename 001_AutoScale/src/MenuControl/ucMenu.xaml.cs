@@ -297,9 +297,8 @@ namespace AutoScale.MenuControl
                             item.IsEnable = itemAuth.IsEnable;
                             item.Visibility = itemAuth.IsDisplay == "1" ? Visibility.Visible : Visibility.Collapsed;
                             // Trim is used for IsEnable but not for IsDisplay, so " 1" enables an
-                            // item but still hides it. A null IsEnable throws, and the exception
-                            // is caught and logged for the whole level.
-                            item.IsEnabled = itemAuth.IsEnable.Trim() == "1" ? true : false;
+                            // item but still hides it. A null IsEnable disables the item.
+                            item.IsEnabled = itemAuth.IsEnable?.Trim() == "1" ? true : false;
 
                             if (!string.IsNullOrEmpty(item.WordCode))
                             {

@@ -506,27 +506,30 @@ namespace ControllerLib.Business.Component
                         {
                             try
                             {
-                                // The planned batch count changes only when the order ends; the
-                                // finished count follows every call. Each scale formula is
-                                // synchronised to the same values.
-                                work.TargetBatch = UpdateBatch;
-                                if (work.ScaleFormulaModels != null)
+                                // The order models are shared with the other threads, so they
+                                // change under ListLock, which the publisher also takes.
+                                lock (MachineAttribute.ListLock)
                                 {
-                                    work.ScaleFormulaModels.ForEach(fb => fb.TargetBatch = UpdateBatch);
-                                }
-                                if (WorkOrderEnd)
-                                {
-                                    work.Batch = UpdateBatch;
+                                    // The planned batch count changes only when the order ends; the
+                                    // finished count follows every call. Each scale formula is
+                                    // synchronised to the same values.
+                                    work.TargetBatch = UpdateBatch;
                                     if (work.ScaleFormulaModels != null)
                                     {
-                                        work.ScaleFormulaModels.ForEach(fb => fb.Batch = UpdateBatch);
+                                        work.ScaleFormulaModels.ForEach(fb => fb.TargetBatch = UpdateBatch);
                                     }
-
-                                    // This is touched on a background thread with no lock, so readers
-                                    // of CurrentWorkOrder can see the change late.
-                                    if (CurrentWorkOrder.WorkOrderNo == work.WorkOrderNo)
+                                    if (WorkOrderEnd)
                                     {
-                                        CurrentWorkOrder.Batch = UpdateBatch;
+                                        work.Batch = UpdateBatch;
+                                        if (work.ScaleFormulaModels != null)
+                                        {
+                                            work.ScaleFormulaModels.ForEach(fb => fb.Batch = UpdateBatch);
+                                        }
+
+                                        if (CurrentWorkOrder.WorkOrderNo == work.WorkOrderNo)
+                                        {
+                                            CurrentWorkOrder.Batch = UpdateBatch;
+                                        }
                                     }
                                 }
 
@@ -599,11 +602,11 @@ namespace ControllerLib.Business.Component
                                 SerialNo = iSerialNo.ToString(),
                                 WorkOrderNo = dr["WorkOrderNo"].ToString(),
                                 FormulaNo = dr["ProductNo"].ToString(),
-                                Batch = dr["TargetBatchNum"] != null ? System.Convert.ToInt32(dr["TargetBatchNum"].ToString()) : 0,
-                                TargetBatch = dr["BatchNum"] != null ? System.Convert.ToInt32(dr["BatchNum"].ToString()) : 0,
-                                OrderState = dr["OrderState"] != null ? System.Convert.ToInt32(dr["OrderState"].ToString()) : 0,
-                                OrderWeight = dr["OrderWeight"] != null ? (decimal)double.Parse(dr["OrderWeight"].ToString()) : 0,
-                                FinishWeight = dr["FinishWeight"] != null ? (decimal)double.Parse(dr["FinishWeight"].ToString()) : 0,
+                                Batch = dr["TargetBatchNum"] != DBNull.Value ? System.Convert.ToInt32(dr["TargetBatchNum"].ToString()) : 0,
+                                TargetBatch = dr["BatchNum"] != DBNull.Value ? System.Convert.ToInt32(dr["BatchNum"].ToString()) : 0,
+                                OrderState = dr["OrderState"] != DBNull.Value ? System.Convert.ToInt32(dr["OrderState"].ToString()) : 0,
+                                OrderWeight = dr["OrderWeight"] != DBNull.Value ? (decimal)double.Parse(dr["OrderWeight"].ToString()) : 0,
+                                FinishWeight = dr["FinishWeight"] != DBNull.Value ? (decimal)double.Parse(dr["FinishWeight"].ToString()) : 0,
                                 LineNo = dr["LineID"].ToString()
                             };
 
@@ -642,7 +645,7 @@ namespace ControllerLib.Business.Component
                                 BucketNo = dr["BucketNo"] != null ? dr["BucketNo"].ToString() : "",
                                 MaterialNo = dr["MaterialNo"] != null ? dr["MaterialNo"].ToString() : "",
                                 MaterialName = dr["PartName"] != null ? dr["PartName"].ToString() : "",
-                                MaterialStock = double.Parse(dr["Qty2"] != null ? dr["Qty2"].ToString() : "0").ToString(),
+                                MaterialStock = double.Parse(dr["Qty2"] != DBNull.Value ? dr["Qty2"].ToString() : "0").ToString(),
                             };
 
                             BucketStockModels.Add(bucketStockModel);
@@ -747,7 +750,7 @@ namespace ControllerLib.Business.Component
                 {
                     string[] sIP = systemConfig["RemoteDBIP"].ToString().Split(':');
                     var dbIP = string.IsNullOrEmpty(sIP[0]) ? "127.0.0.1" : sIP[0];
-                    var dbPort = string.IsNullOrEmpty(sIP[1]) ? "80" : sIP[1];
+                    var dbPort = sIP.Length < 2 || string.IsNullOrEmpty(sIP[1]) ? "80" : sIP[1];
                     // The link-state result is negated before it is used as the connection flag.
                     bool DatabaseConnectionOK = !CommonFunction.GetIPLinkState(dbIP);
                     // The alarm group is written only when the flag differs from the last recorded
@@ -810,17 +813,21 @@ namespace ControllerLib.Business.Component
                 // The topic is per machine, for example "monitor/json/M/1/CurrentProduction" for
                 // MachineID 1.
                 string topic = string.Format("monitor/json/M/{0}/CurrentProduction", MachineAttribute.MachineID);
-                MonitorJsonFormat.WorkOrderModel workOrderModel = new MonitorJsonFormat.WorkOrderModel
+                string msg;
+                lock (MachineAttribute.ListLock)
                 {
-                    WorkOrderNo = CurrentWorkOrder.WorkOrderNo,
-                    FormulaNo = CurrentWorkOrder.FormulaNo,
-                    FormulaName = CurrentWorkOrder.FormulaName,
-                    Batch = CurrentWorkOrder.Batch,
-                    CurrentBatch = CurrentWorkOrder.CurrentBatch,
-                    ShiftNo = "A班",
-                };
+                    MonitorJsonFormat.WorkOrderModel workOrderModel = new MonitorJsonFormat.WorkOrderModel
+                    {
+                        WorkOrderNo = CurrentWorkOrder.WorkOrderNo,
+                        FormulaNo = CurrentWorkOrder.FormulaNo,
+                        FormulaName = CurrentWorkOrder.FormulaName,
+                        Batch = CurrentWorkOrder.Batch,
+                        CurrentBatch = CurrentWorkOrder.CurrentBatch,
+                        ShiftNo = "A班",
+                    };
 
-                string msg = Newtonsoft.Json.JsonConvert.SerializeObject(workOrderModel);
+                    msg = Newtonsoft.Json.JsonConvert.SerializeObject(workOrderModel);
+                }
                 // QoS AtMostOnce means a lost message is not resent. The next one-second publish
                 // sends the state again.
                 MqttClient.Publish(topic, msg, MQTTnet.Protocol.MqttQualityOfServiceLevel.AtMostOnce);
