@@ -52,6 +52,9 @@ namespace BackEnd.Tests
             server.Text = "127.0.0.1\\SQLEXPRESS";
             Assert.Equal(new[] { "Choose the databases to clean up" }, MessageBoxes.Answer(() => clear.PerformClick()));
             form.Dispose();
+
+            // The waiting box that the clean-up runs in hands a failure of the work on to its caller.
+            Assert.Equal("disk full", Assert.Throws<IOException>(() => new frmWaitingBox((s, e) => throw new IOException("disk full"))).Message);
         }
 
         [Fact]

@@ -85,14 +85,18 @@ namespace SystemSettings
         private void toolStripMenuItem1_Click(object sender, EventArgs e)
         {
             // Each screen gets the same dictionaries and runs modally.
-            PCDataBackRestore dataBackRestore = new PCDataBackRestore(_systemConfig, _loginUser, _languageDic);
-            dataBackRestore.ShowDialog();
+            using (PCDataBackRestore dataBackRestore = new PCDataBackRestore(_systemConfig, _loginUser, _languageDic))
+            {
+                dataBackRestore.ShowDialog();
+            }
         }
 
         private void toolStripMenuItem2_Click(object sender, EventArgs e)
         {
-            DBDataClear dataClear = new DBDataClear(_systemConfig, _loginUser, _languageDic);
-            dataClear.ShowDialog();
+            using (DBDataClear dataClear = new DBDataClear(_systemConfig, _loginUser, _languageDic))
+            {
+                dataClear.ShowDialog();
+            }
         }
     }
 }

@@ -29,6 +29,8 @@ namespace SystemSettings
         public FrmTemp()
         {
             InitializeComponent();
+            // Set before the form is shown: a modal form is placed before its Load handlers run.
+            this.StartPosition = FormStartPosition.CenterParent;
             // Attached in the base constructor, so it runs before the Load handlers that a derived
             // form's designer code adds.
             this.Load += new System.EventHandler(this.AfterLoad);
@@ -60,7 +62,6 @@ namespace SystemSettings
         #region 页面初始化
         protected void AfterLoad(object sender, EventArgs e)
         {
-            this.StartPosition = FormStartPosition.CenterParent;
             this.AutoSize = false;
             this.AutoScroll = false;
             this.MaximizeBox = false;

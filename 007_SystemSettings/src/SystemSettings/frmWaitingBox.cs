@@ -38,9 +38,10 @@ namespace SystemSettings
         public frmWaitingBox(EventHandler<EventArgs> method)
         {
             // ShowDialog in the constructor blocks the caller until the work completes and the box
-            // closes.
+            // closes; EndInvoke then hands an exception of the work on to the caller.
             this.Initialize(method);
             this.ShowDialog();
+            this._Method.EndInvoke(this._AsyncResult);
         }
 
         /// <summary>

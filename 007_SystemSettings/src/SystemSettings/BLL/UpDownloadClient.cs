@@ -17,11 +17,12 @@ namespace SystemSettings.BLL
         /// </summary>
         public static string UploadFile(string svrTag, string LocalFileName)
         {
+            FileStream objFile = null;
             try
             {
                 string strRes = string.Empty;
                 string strFileName = Path.GetFileName(LocalFileName);
-                FileStream objFile = new FileStream(LocalFileName, FileMode.Open);
+                objFile = new FileStream(LocalFileName, FileMode.Open);
                 // The cast to int caps the size at int.MaxValue bytes; a longer file wraps to a
                 // wrong length.
                 int intFileLength = (int)objFile.Length;
@@ -34,6 +35,7 @@ namespace SystemSettings.BLL
             }
             catch (Exception ee)
             {
+                objFile?.Close();
                 return ee.Message;
             }
         }
@@ -51,11 +53,12 @@ namespace SystemSettings.BLL
         {
             // Returns the service reply, which is "SUC" (compared case-insensitively) on success,
             // or the exception message if anything throws.
+            FileStream objFile = null;
             try
             {
                 string strRes = string.Empty;
                 string strFileName = Path.GetFileName(LocalFileName);
-                FileStream objFile = new FileStream(LocalFileName, FileMode.Open);
+                objFile = new FileStream(LocalFileName, FileMode.Open);
                 int intFileLength = (int)objFile.Length;//文件大小 ---单位 字节
                 // FileSize is set before the service is called, so the caller sees the byte count
                 // even when creation or a chunk fails.
@@ -117,6 +120,7 @@ namespace SystemSettings.BLL
             }
             catch (Exception ee)
             {
+                objFile?.Close();
                 return ee.Message;
             }
         }
@@ -142,10 +146,11 @@ namespace SystemSettings.BLL
         public static void Download(string ServerSideFileName, string LocalFileName)
         {
             byte[] buffer = oaWS.DownloadFileBytes(ServerSideFileName);
-            FileStream objFile = new FileStream(LocalFileName, FileMode.Create);
-            objFile.Write(buffer, 0, buffer.Length);
-            objFile.Close();
-            objFile.Dispose();
+            using (FileStream objFile = new FileStream(LocalFileName, FileMode.Create))
+            {
+                objFile.Write(buffer, 0, buffer.Length);
+                objFile.Close();
+            }
         }
 
         /// <summary>
@@ -178,13 +183,14 @@ namespace SystemSettings.BLL
         {
             // Same flow as the overload above, but with a fixed 1024 KB chunk (1048576 bytes), and
             // the blank file is created by CreatePhysicalPathBlankFile without svrTag.
+            FileStream objFile = null;
             try
             {
                 int ChunkSize = 1024; //流文件块大小定义
 
                 string strRes = string.Empty;
                 string strFileName = Path.GetFileName(LocalFileName);
-                FileStream objFile = new FileStream(LocalFileName, FileMode.Open);
+                objFile = new FileStream(LocalFileName, FileMode.Open);
                 int intFileLength = (int)objFile.Length;
                 strRes = oaWS.CreatePhysicalPathBlankFile( strFileName, intFileLength); //创建服务端空白文件
 
@@ -233,6 +239,7 @@ namespace SystemSettings.BLL
             }
             catch (Exception ee)
             {
+                objFile?.Close();
                 return ee.Message;
             }
         }

@@ -126,8 +126,7 @@ namespace SystemSettings.BLL
             {
                 using (ServiceController control = new ServiceController(serviceName))
                 {
-                    // Start is only issued from the Stopped state. After the one-second pause in
-                    // ServiceInstall, a service still in StopPending is left as it is.
+                    // Start is only issued from the Stopped state, which StopService waits for.
                     if (control.Status == ServiceControllerStatus.Stopped)
                     {
                         control.Start();
@@ -155,6 +154,7 @@ namespace SystemSettings.BLL
                     if (control.Status == ServiceControllerStatus.Running)
                     {
                         control.Stop();
+                        control.WaitForStatus(ServiceControllerStatus.Stopped, System.TimeSpan.FromSeconds(30));
                     }
                 }
             }
