@@ -127,6 +127,8 @@ namespace AutoScale.DAL
                 sb.AppendLine(string.Format(" and t3.MachineID ={0} and t3.ChannelType <= {1}", Common.Mtd.MachineID, Common.Mtd.ScaleType.Length));
 
                 sb.AppendFormat(" where t1.Barcode='{0}'", SqlText(BarcodeNO));
+                // Buckets with a channel on this machine come first, so row one is bound when any is.
+                sb.Append(" order by ChannelType desc");
                 DataTable dm = _db.ExecuteDataTable(sb.ToString());
 
                 // Error codes: 91 barcode not found, 92 not bound to a bucket or channel, 93
