@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Collections;
 using System.Data;
+using System.Data.SqlClient;
 
 using dbHelper;
 using Common;
@@ -228,9 +229,12 @@ namespace AutoScale.DAL.AWS
                     // In the shared database only this site's and machine's other schedules.
                     if (Mtd.IntegratedDbMode)
                     {
-                        strSql.AppendLine(string.Format(" and Corp='{0}' and MachineID={1}", Mtd.BU_Code, Mtd.MachineID));
+                        strSql.AppendLine(" and Corp=@Corp and MachineID=@MachineID");
                     }
-                    arrSql.Add(strSql.ToString());
+                    SqlCommand others = new SqlCommand(strSql.ToString());
+                    others.Parameters.AddWithValue("@Corp", Mtd.BU_Code);
+                    others.Parameters.AddWithValue("@MachineID", Mtd.MachineID);
+                    arrSql.Add(others);
 
                     _db.ExecuteSqlTran_1(arrSql);
 
@@ -467,7 +471,7 @@ namespace AutoScale.DAL.AWS
                 strSql.AppendLine("	  where t1.IsEffect=1");
                 if (Mtd.IntegratedDbMode)
                 {
-                    strSql.AppendLine(string.Format(" and t1.Corp='{0}' and t1.MachineID={1}", Mtd.BU_Code, Mtd.MachineID));
+                    strSql.AppendLine(" and t1.Corp=@Corp and t1.MachineID=@MachineID");
                 }
                 strSql.AppendLine("	) t1");
                 strSql.AppendLine("	left join [t_BAS_ShiftsEntryHistory] t2");
@@ -480,7 +484,7 @@ namespace AutoScale.DAL.AWS
                 // of 1320-1560 (22:00-02:00).
                 strSql.AppendLine(" on t3.ShiftGuid =t1.[Guid] and t3.StartTimeMinutes < t1.ShiftTime+1440 and t1.ShiftTime+1440 < t3.EndTimeMinutes");
                 // With no schedule row the name is empty.
-                return Convert.ToString(_db.ExecuteScalar(strSql.ToString()));
+                return Convert.ToString(_db.ExecuteScalar(strSql.ToString(), new SqlParameter("@Corp", Mtd.BU_Code), new SqlParameter("@MachineID", Mtd.MachineID)));
             }
             catch
             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
+using System.Data.SqlClient;
 using System.Text;
 
 namespace AutoScale.DAL.Forms
@@ -40,6 +41,7 @@ namespace AutoScale.DAL.Forms
         {
             try
             {
+                SqlParameter formulaName = new SqlParameter("@FormulaName", FormulaName ?? string.Empty);
                 WorkOrderNo = EscapeSqlValue(WorkOrderNo);
                 FormulaCode = EscapeSqlValue(FormulaCode);
                 FormulaName = EscapeSqlValue(FormulaName);
@@ -132,7 +134,7 @@ namespace AutoScale.DAL.Forms
                         }
                         if (!string.IsNullOrWhiteSpace(FormulaName))
                         {
-                            sb.AppendFormat(" and t3.FormulaName like '%{0}%'", FormulaName);
+                            sb.Append(" and t3.FormulaName like '%' + @FormulaName + '%'");
                         }
                     }
                     else if (!string.IsNullOrWhiteSpace(FormulaCode))
@@ -140,16 +142,16 @@ namespace AutoScale.DAL.Forms
                         sb.AppendFormat(" where t3.FormulaCode like '%{0}%'", FormulaCode);
                         if (!string.IsNullOrWhiteSpace(FormulaName))
                         {
-                            sb.AppendFormat(" and t3.FormulaName like '%{0}%'", FormulaName);
+                            sb.Append(" and t3.FormulaName like '%' + @FormulaName + '%'");
                         }
                     }
                     else if (!string.IsNullOrWhiteSpace(FormulaName))
                     {
-                        sb.AppendFormat(" where t3.FormulaName like '%{0}%'", FormulaName);
+                        sb.Append(" where t3.FormulaName like '%' + @FormulaName + '%'");
                     }
                 }
                 #endregion
-                return db.ExecuteDataTable(sb.ToString());
+                return db.ExecuteDataTable(sb.ToString(), formulaName);
             }
             catch
             {
@@ -1249,12 +1251,12 @@ namespace AutoScale.DAL.Forms
 	                            left join [PMS].[dbo].[t_MFG_ZWeighingRecord] t4
 	                            on  t1.WorkOrderNo=t4.WorkOrderNo and t2.MaterialNo=t4.MaterialNo and t2.ScaleNo=t4.ScaleNo and t2.StepNo=t4.StepNo
                                 left join t_MFG_Formula t5 on t1.FormulaGUID=t5.GUID
-	                            where t1.WorkOrderNo='{0}' and t4.IsValid=1 and t4.Corp='{1}' and t4.MachineID={2}
+	                            where t1.WorkOrderNo='{0}' and t4.IsValid=1 and t4.Corp=@Corp and t4.MachineID=@MachineID
                                 order by t4.Batch
-                            ", pWorkOrderNo, Common.Mtd.BU_Code, Common.Mtd.MachineID);
+                            ", pWorkOrderNo);
                 }
                 #endregion
-                return db.ExecuteDataTable(sb.ToString());
+                return db.ExecuteDataTable(sb.ToString(), new SqlParameter("@Corp", Common.Mtd.BU_Code), new SqlParameter("@MachineID", Common.Mtd.MachineID));
             }
             catch
             {
@@ -1298,14 +1300,14 @@ namespace AutoScale.DAL.Forms
 	                          set @wo = '{0}'
 	                          select t5.WorkOrderNo,t5.LineID,t6.FormulaCode,t6.FormulaName,t1.Batch
 	                        ,t1.[AlarmTime] ,t1.AlarmMsg ,t2.LanguageWordCode AlarmGroup
-                              FROM (select * from [PMS].[dbo].[t_SYS_ZAlarmLog] where Corp='{2}' and MachineID={1} and WorkOrderNo=@wo) t1
+                              FROM (select * from [PMS].[dbo].[t_SYS_ZAlarmLog] where Corp=@Corp and MachineID={1} and WorkOrderNo=@wo) t1
                               left join (select WordCode,LanguageWordCode from [t_SYS_WordBank] where WordGroup='AlarmGroup')
 	                           t2 on t1.AlarmGroup=t2.WordCode
 	                          left join (select WorkOrderNo,LineID,FormulaGUID from t_MFG_WorkOrder where WorkOrderNo=@wo
 	                          ) t5 on t1.WorkOrderNo=t5.WorkOrderNo
 	                          left join t_MFG_Formula t6 on t5.FormulaGUID=t6.GUID
                               where t1.WorkOrderNo = @wo
-                        ", pWorkOrderNo, Common.Mtd.MachineID, Common.Mtd.BU_Code);
+                        ", pWorkOrderNo, Common.Mtd.MachineID);
                 }
                 #region 訊息內容、警報類型從多國語系詞庫轉出
                 // Uses the cached word bank when present. Otherwise it reads the XML file into a
@@ -1313,7 +1315,7 @@ namespace AutoScale.DAL.Forms
                 DataTable _dtML = Common.Mtd.dtMultiLanguageWordBank;
                 if (_dtML == null)
                     _dwx._ReadXmlToDtMultiWordBank(Common.Mtd.filePathWordBank, ref _dtML);
-                DataTable dtAlarmLog = db.ExecuteDataTable(sb.ToString());
+                DataTable dtAlarmLog = db.ExecuteDataTable(sb.ToString(), new SqlParameter("@Corp", Common.Mtd.BU_Code));
                 foreach (DataRow dr in dtAlarmLog.Rows)
                 {
                     // When no translation exists for the current language, the original code is
