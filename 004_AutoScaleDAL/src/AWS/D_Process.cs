@@ -804,11 +804,6 @@ namespace AutoScale.DAL.AWS{
         }
 
         /// <summary>
-        /// 转义SQL字符串常量中的单引号
-        /// </summary>
-        /// <param name="value"></param>
-        /// <returns></returns>
-        /// <summary>
         /// The MySQL insert with its text values as parameters @WorkOrderNo, @AttributeID,
         /// @AttributeName, @AttributeValue and (for process type records) @AttributeGroup; a null
         /// value is written as '', as SqlText writes it.
@@ -823,6 +818,11 @@ namespace AutoScale.DAL.AWS{
             return cmd;
         }
 
+        /// <summary>
+        /// 转义SQL字符串常量中的单引号
+        /// </summary>
+        /// <param name="value"></param>
+        /// <returns></returns>
         private static string SqlText(object value){
             // Doubling each single quote keeps a value inside its quoted SQL literal, so O'Brien
             // becomes O''Brien. Convert.ToString turns null into an empty string, so a null value
