@@ -54,7 +54,7 @@ namespace AutoScale
                 {
                     if (process.Id != current.Id)
                     {
-                        if ((Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == process.MainModule.FileName))
+                        if (Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == process.MainModule.FileName)
                         {
                             MessageBox.Show("程序已打开", "P", MessageBoxButton.OK, MessageBoxImage.Hand);
                             // Environment.Exit ends the process at once; the return is never
@@ -161,8 +161,7 @@ namespace AutoScale
         {
             try
             {
-                TimeSpan Days;
-                Days = new TimeSpan();
+                TimeSpan Days = new TimeSpan();
                 List<string> fileDirs = new List<string>();
                 List<string> fileNames = new List<string>();
                 if (File.Exists(AppDomain.CurrentDomain.BaseDirectory + "LogDirs.xml"))
@@ -258,13 +257,9 @@ namespace AutoScale
                     {
                         if (v.Metadata["name"] as string == "AppSettingConfig")
                         {
-                            System.Lazy<IAppSettingCompose> getPart = v as System.Lazy<IAppSettingCompose>;
-                            if (getPart != null)
-                            {
-                                ComponentParts.IAppSettingCompose myCompose = getPart.Value;
-                                if (myCompose != null)
-                                    GlobalParams.dicConfig = myCompose.GetAppSettings();
-                            }
+                            ComponentParts.IAppSettingCompose myCompose = v.Value;
+                            if (myCompose != null)
+                                GlobalParams.dicConfig = myCompose.GetAppSettings();
                         }
                     }
                 }
@@ -290,18 +285,14 @@ namespace AutoScale
                     {
                         if (v.Metadata["name"] as string == "Multilingual")
                         {
-                            System.Lazy<IActionCompose> getPart = v as System.Lazy<IActionCompose>;
-                            if (getPart != null)
+                            ComponentParts.IActionCompose myCompose = v.Value;
+                            if (myCompose != null)
                             {
-                                ComponentParts.IActionCompose myCompose = getPart.Value;
-                                if (myCompose != null)
-                                {
-                                    GlobalParams.dicLanguages = myCompose.GetMultilingual();
-                                    // Action(0) must return Dictionary<string, Hashtable>. Any
-                                    // other type throws InvalidCastException and is logged, with
-                                    // dicLanguages already set.
-                                    GlobalParams.dicFormLanguages = (Dictionary<string, Hashtable>)myCompose.Action(new Object[] { 0 });
-                                }
+                                GlobalParams.dicLanguages = myCompose.GetMultilingual();
+                                // Action(0) must return Dictionary<string, Hashtable>. Any
+                                // other type throws InvalidCastException and is logged, with
+                                // dicLanguages already set.
+                                GlobalParams.dicFormLanguages = (Dictionary<string, Hashtable>)myCompose.Action(new Object[] { 0 });
                             }
                         }
                     }
@@ -324,10 +315,8 @@ namespace AutoScale
                 foreach (var v in myAddInMenuDataCompose.ext_ConfigPartLists)
                 {
                     if (v.Metadata["name"] as string != "MenuData") continue;
-                    Lazy<IActionCompose> getPart = v as Lazy<IActionCompose>;
-                    if (getPart == null) continue;
                     // The field ends up holding the last part named "MenuData".
-                    MenuDataCompose = getPart.Value;
+                    MenuDataCompose = v.Value;
                     if (MenuDataCompose == null) continue;
                     GlobalParams.xmlMenuList = MenuDataCompose.Action(new object[] { "" }) as List<MenuParamModel>;
                 }
