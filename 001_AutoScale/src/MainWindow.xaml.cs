@@ -65,7 +65,7 @@ namespace AutoScale
         {
             foreach (MenuParamModel item in menuList ?? new List<MenuParamModel>())
             {
-                int typeCode = item.Type == MenuType.MenuForm ? 1 : item.Type == MenuType.MenuWindow ? 4 : 0;
+                int typeCode = item.Type == MenuType.MenuForm || item.Type == MenuType.MenuWindow ? (int)item.Type : 0;
                 KeyValuePair<string, int> path = new KeyValuePair<string, int>(item.MenuPath, typeCode);
                 if (typeCode > 0 && !string.IsNullOrEmpty(item.MenuPath) && !GlobalParams.partPathList.Contains(path))
                 {

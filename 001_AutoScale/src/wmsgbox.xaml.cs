@@ -11,13 +11,13 @@ namespace AutoScale
     /// </summary>
     public partial class WMsgBox : Window
     {
+        private bool isAlarm = false;
+        private string MsgTitle = string.Empty;
+        private string MsgContent = string.Empty;
         /// <summary>
         /// isClose is set true by the Close button to stop the countdown task. FunctionClose sets
         /// it false before starting the task.
         /// </summary>
-        private bool isAlarm = false;
-        private string MsgTitle = string.Empty;
-        private string MsgContent = string.Empty;
         private bool isClose = true;
         /// <summary>
         /// 构造任务
@@ -82,10 +82,9 @@ namespace AutoScale
                 Task task = new Task(() =>
                 {
                     int Time = 5;
-                    // Time runs 5,4,…,0 and Time*1000 >= 0 holds for all of them. The button shows
-                    // Close(5) down to Close(0), one second apart. The window closes about six
-                    // seconds after loading.
-                    while ((Time * 1000) >= 0)
+                    // Time runs 5,4,…,0. The button shows Close(5) down to Close(0), one second
+                    // apart. The window closes about six seconds after loading.
+                    while (Time >= 0)
                     {
                         // Checked once per loop, so a click on Close stops the countdown within
                         // about a second.

@@ -159,7 +159,7 @@ namespace AutoScale.ComposeParts
                     // Folder paths are joined directly to the base directory, so keys must be
                     // relative paths without a leading separator. Entries with other type codes
                     // belong to the window or class loaders.
-                    if (item.Value == 1 && Directory.Exists(AppDomain.CurrentDomain.BaseDirectory + item.Key))
+                    if (item.Value == (int)MenuType.MenuForm && Directory.Exists(AppDomain.CurrentDomain.BaseDirectory + item.Key))
                     {
                         catalog.Catalogs.Add(new DirectoryCatalog(AppDomain.CurrentDomain.BaseDirectory + item.Key, "*.exe"));
                     }
@@ -210,7 +210,7 @@ namespace AutoScale.ComposeParts
                 catalog.Catalogs.Add(new AssemblyCatalog(typeof(AddInWindowParts).Assembly));
                 foreach (KeyValuePair<string, int> item in Catalogs)
                 {
-                    if (item.Value == 4 && Directory.Exists(AppDomain.CurrentDomain.BaseDirectory + item.Key))
+                    if (item.Value == (int)MenuType.MenuWindow && Directory.Exists(AppDomain.CurrentDomain.BaseDirectory + item.Key))
                     {
                         catalog.Catalogs.Add(new DirectoryCatalog(AppDomain.CurrentDomain.BaseDirectory + item.Key, "*.exe"));
                     }

@@ -113,7 +113,7 @@ namespace AutoScale.MenuControl
                         MenuItemTag _MenuItem = new MenuItemTag();
                         _MenuItem.Name = item.MenuNo;
                         _MenuItem.Header = GetWordByCode(item.WordCode, item.MenuText);
-                        _MenuItem.Visibility = System.Windows.Visibility.Visible;
+                        _MenuItem.Visibility = Visibility.Visible;
                         // Every item starts disabled. Only UpdateMenu enables items, so the menu
                         // cannot be used until permissions are applied.
                         _MenuItem.IsEnabled = false;
@@ -298,7 +298,7 @@ namespace AutoScale.MenuControl
                             item.Visibility = itemAuth.IsDisplay == "1" ? Visibility.Visible : Visibility.Collapsed;
                             // Trim is used for IsEnable but not for IsDisplay, so " 1" enables an
                             // item but still hides it. A null IsEnable disables the item.
-                            item.IsEnabled = itemAuth.IsEnable?.Trim() == "1" ? true : false;
+                            item.IsEnabled = itemAuth.IsEnable?.Trim() == "1";
 
                             if (!string.IsNullOrEmpty(item.WordCode))
                             {
