@@ -96,7 +96,7 @@ namespace BackEnd.Tests
 
         static void LoadForms()
         {
-            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "001_AutoScale", "bin", "Debug", "net48", "ComposeParts", "SystemSettings");
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "AutoScale", "bin", "Debug", "net48", "ComposeParts", "SystemSettings");
             Dictionary<string, string> config = new Dictionary<string, string> { { "DBIP", "127.0.0.1" } };
             Dictionary<string, string> user = new Dictionary<string, string>();
             Dictionary<string, Hashtable> languages = new Dictionary<string, Hashtable>();
