@@ -66,9 +66,9 @@ namespace ControllerLib.Business.Component
             {
                 string[] server = systemConfig["MqttServer"].Split(':');
                 MqttClient = new MqttClientHelper(server[0], server.Length > 1 ? int.Parse(server[1]) : 1883, "CustomMachine" + MachineAttribute.MachineID, string.Format("monitor/json/M/{0}/Refresh", MachineAttribute.MachineID));
-                MqttClient.Connected += icmqttSystem_Connected;
-                MqttClient.Disconnected += icmqttSystem_Disconnected;
-                MqttClient.MessageReceived += IcmqttRealTime_MessageReceived;
+                MqttClient.Connected += MqttClient_Connected;
+                MqttClient.Disconnected += MqttClient_Disconnected;
+                MqttClient.MessageReceived += MqttClient_MessageReceived;
                 MqttClient.Start();
                 SendThread();
             }

@@ -92,23 +92,23 @@ namespace ControllerLib.Business.Component
 
                                                     // If several rows share a material within one
                                                     // section, the last matching row wins.
-                                                    foreach (var OutformulaDetial in itemSection.ToList())
+                                                    foreach (var outFormulaDetail in itemSection.ToList())
                                                     {
-                                                        if (itemInnerFormulaDetail.MaterialNo == OutformulaDetial.MaterialNo)
+                                                        if (itemInnerFormulaDetail.MaterialNo == outFormulaDetail.MaterialNo)
                                                         {
                                                             // Each threshold is stored as an absolute weight,
                                                             // SetValue minus the offset, clamped at 0. For
                                                             // example SetValue 20, Speed offset 3 gives 17, and
                                                             // an offset of 25 gives 0 rather than -5.
-                                                            itemInnerFormulaDetail.Speed = (OutformulaDetial.SetValue - OutformulaDetial.Speed) > 0 ? OutformulaDetial.SetValue - OutformulaDetial.Speed : 0;
-                                                            itemInnerFormulaDetail.Drop = (OutformulaDetial.SetValue - OutformulaDetial.Drop) > 0 ? OutformulaDetial.SetValue - OutformulaDetial.Drop : 0;
-                                                            itemInnerFormulaDetail.StopValue = (OutformulaDetial.SetValue - OutformulaDetial.StopValue) > 0 ? OutformulaDetial.SetValue - OutformulaDetial.StopValue : 0;
+                                                            itemInnerFormulaDetail.Speed = (outFormulaDetail.SetValue - outFormulaDetail.Speed) > 0 ? outFormulaDetail.SetValue - outFormulaDetail.Speed : 0;
+                                                            itemInnerFormulaDetail.Drop = (outFormulaDetail.SetValue - outFormulaDetail.Drop) > 0 ? outFormulaDetail.SetValue - outFormulaDetail.Drop : 0;
+                                                            itemInnerFormulaDetail.StopValue = (outFormulaDetail.SetValue - outFormulaDetail.StopValue) > 0 ? outFormulaDetail.SetValue - outFormulaDetail.StopValue : 0;
                                                             // The upper overproof limit is the only value added
                                                             // to SetValue, so it is never clamped. SetValue 20
                                                             // with OverproofUp 0.5 gives 20.5.
-                                                            itemInnerFormulaDetail.OverproofUp = OutformulaDetial.SetValue + OutformulaDetial.OverproofUp;
-                                                            itemInnerFormulaDetail.OverproofDown = (OutformulaDetial.SetValue - OutformulaDetial.OverproofDown) > 0 ? OutformulaDetial.SetValue - OutformulaDetial.OverproofDown : 0;
-                                                            itemInnerFormulaDetail.Inch = (OutformulaDetial.SetValue - OutformulaDetial.Inch) > 0 ? OutformulaDetial.SetValue - OutformulaDetial.Inch : 0;
+                                                            itemInnerFormulaDetail.OverproofUp = outFormulaDetail.SetValue + outFormulaDetail.OverproofUp;
+                                                            itemInnerFormulaDetail.OverproofDown = (outFormulaDetail.SetValue - outFormulaDetail.OverproofDown) > 0 ? outFormulaDetail.SetValue - outFormulaDetail.OverproofDown : 0;
+                                                            itemInnerFormulaDetail.Inch = (outFormulaDetail.SetValue - outFormulaDetail.Inch) > 0 ? outFormulaDetail.SetValue - outFormulaDetail.Inch : 0;
                                                         }
                                                     }
                                                 }
@@ -411,7 +411,7 @@ namespace ControllerLib.Business.Component
                 if (this.SystemState.Remote)
                 {
                     arrLog = new ArrayList();
-                    arrLog.Add($"密炼机叫主磅信号，主磅远端");
+                    arrLog.Add("密炼机叫主磅信号，主磅远端");
                     Log.GetIns().WriteReadmeLog(arrLog, LogType.MsgSend, "Process");
 
                     // Only line 0 is checked, with both remote flags set, when the mixer calls the
@@ -437,7 +437,7 @@ namespace ControllerLib.Business.Component
                     // In local mode nothing is discharged. This message is built but never written
                     // to the log.
                     arrLog = new ArrayList();
-                    arrLog.Add($"密炼机叫主磅信号，主磅本地端");
+                    arrLog.Add("密炼机叫主磅信号，主磅本地端");
                 }
             }
             catch (Exception e)
@@ -748,18 +748,18 @@ namespace ControllerLib.Business.Component
             {
                 if (systemConfig.ContainsKey("RemoteDBIP"))
                 {
-                    string[] sIP = systemConfig["RemoteDBIP"].ToString().Split(':');
+                    string[] sIP = systemConfig["RemoteDBIP"].Split(':');
                     var dbIP = string.IsNullOrEmpty(sIP[0]) ? "127.0.0.1" : sIP[0];
                     var dbPort = sIP.Length < 2 || string.IsNullOrEmpty(sIP[1]) ? "80" : sIP[1];
-                    // The link-state result is negated before it is used as the connection flag.
-                    bool DatabaseConnectionOK = !CommonFunction.GetIPLinkState(dbIP);
+                    // The alarm is on while the server does not answer.
+                    bool DatabaseConnectionAlarm = !CommonFunction.GetIPLinkState(dbIP);
                     // The alarm group is written only when the flag differs from the last recorded
                     // state, which avoids writing it every cycle.
-                    if (SystemState.RemoteDatabaseConnection != DatabaseConnectionOK)
+                    if (SystemState.RemoteDatabaseConnection != DatabaseConnectionAlarm)
                     {
-                        ZJGroupAlarm.Items.ForEach(v => v.Value = DatabaseConnectionOK);
+                        ZJGroupAlarm.Items.ForEach(v => v.Value = DatabaseConnectionAlarm);
                         ZJGroupAlarm.AsyncWrite(ZJGroupAlarm.Items.ToArray(), 0);
-                        SystemState.RemoteDatabaseConnection = DatabaseConnectionOK;
+                        SystemState.RemoteDatabaseConnection = DatabaseConnectionAlarm;
                     }
                 }
             }
@@ -841,7 +841,7 @@ namespace ControllerLib.Business.Component
         /// <summary>
         /// 连接成功
         /// </summary>
-        private void icmqttSystem_Connected()
+        private void MqttClient_Connected()
         {
             try
             {
@@ -856,7 +856,7 @@ namespace ControllerLib.Business.Component
         /// <summary>
         /// 连接失败
         /// </summary>
-        private void icmqttSystem_Disconnected()
+        private void MqttClient_Disconnected()
         {
             try
             {
@@ -872,7 +872,7 @@ namespace ControllerLib.Business.Component
         /// 订阅消息
         /// </summary>
         /// <param name="SubMsg"></param>
-        private void IcmqttRealTime_MessageReceived(string SubMsg)
+        private void MqttClient_MessageReceived(string SubMsg)
         {
             try
             {

@@ -16,7 +16,7 @@ namespace ControllerLib.Business.Component
         /// <summary>
         /// 主机可用设置列表
         /// </summary>
-        public static List<AttributeNotify.ScaleSettingType> HostScaleType { get; set; }
+        public static List<ScaleSettingType> HostScaleType { get; set; }
 
         /// <summary>
         /// 条码检测的类型（-1：无，字符串：条码截取长度）
@@ -49,7 +49,7 @@ namespace ControllerLib.Business.Component
         /// <remarks>
         /// 初始状态为“手动”
         /// </remarks>
-        public static SRunEnum SystemButtonRun = CommonControl.SRunEnum.Manual;
+        public static SRunEnum SystemButtonRun = SRunEnum.Manual;
 
 
         /// <summary>
