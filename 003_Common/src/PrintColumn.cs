@@ -15,12 +15,12 @@ namespace Common
     /// <summary>
     /// 打印表格行中的一个列
     /// </summary>
+    /// <remarks>
+    /// Unset line styles default to None and TextAlignment to Left, because those are the first
+    /// enum members.
+    /// </remarks>
     public class PrintColumn
     {
-        /// <summary>
-        /// Unset line styles default to None and TextAlignment to Left, because those are the first
-        /// enum members.
-        /// </summary>
         private int width = 100;
         /// <summary>
         /// 列的宽度，默认为100

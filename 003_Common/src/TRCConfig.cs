@@ -173,7 +173,7 @@ namespace Common
                     // dialog never touched.
                     ds.WriteXml(filename);
                     // Closes the modal dialog with OK only after the write succeeded.
-                    this.DialogResult = System.Windows.Forms.DialogResult.OK;
+                    this.DialogResult = DialogResult.OK;
                 }
             }
             catch (Exception ex)
@@ -204,7 +204,7 @@ namespace Common
                 }
                 else
                 {
-                    MessageBox.Show(Application.StartupPath + "\\XML\\TemperatureRiseSlope.xml文件不存在");
+                    MessageBox.Show(filename + "文件不存在");
                 }
                 // When this fails, the boxes keep their designer text. Saving then stops at the
                 // first empty field.
@@ -236,7 +236,7 @@ namespace Common
                 }
                 else
                 {
-                    MessageBox.Show(Application.StartupPath + "\\XML\\TemperatureRiseSlope.xml文件缺少数据");
+                    MessageBox.Show(filename + "文件缺少数据");
                 }
             }
             catch (Exception ex)
