@@ -668,7 +668,7 @@ namespace AutoScale.DAL
                     if (tmpXmlElementWordCode.GetAttributeNode("Code") != null)
                     {
                         // 取每个 Wordcode节点中的子节点
-                        XmlNodeList xmlNodeList = ((XmlElement)xmlNodeWordCode).ChildNodes;
+                        XmlNodeList xmlNodeList = xmlNodeWordCode.ChildNodes;
 
                         if (xmlNodeList.Count > 0)
                         {
@@ -747,7 +747,7 @@ namespace AutoScale.DAL
                         }
 
                         // 读取子节点们属性和值
-                        foreach (XmlNode xmlNodeControl in ((XmlElement)xmlNodeForm).ChildNodes)
+                        foreach (XmlNode xmlNodeControl in xmlNodeForm.ChildNodes)
                         {
                             // Each child becomes a model with ControlName and Code set from its
                             // ControlName and WordCode attributes. A missing attribute leaves the

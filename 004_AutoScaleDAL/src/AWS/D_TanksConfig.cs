@@ -336,25 +336,20 @@ namespace AutoScale.DAL.AWS
         {
             try
             {
-                string s_Str = "";
+                string tablePrefix = "";
                 // The tables the reads use: LineInventory's in the shared database, else the
                 // local ones.
                 if (Mtd.IntegratedDbMode)
                 {
-                    s_Str = "LineInventory.dbo.";
-
-                }
-                else
-                {
-                    s_Str = "";
+                    tablePrefix = "LineInventory.dbo.";
                 }
                 // Grid edits are written back first, so the two updates below see the current
                 // channel-to-tank mapping.
-                _db.SaveDgvChg(string.Format("select id,ChannelType,ChannelNo,BucketID,EditTime,SmallFlag from {0}t_BAS_MachineChannels", s_Str), dt, dgv);
+                _db.SaveDgvChg(string.Format("select id,ChannelType,ChannelNo,BucketID,EditTime,SmallFlag from {0}t_BAS_MachineChannels", tablePrefix), dt, dgv);
                 StringBuilder sbSql = new StringBuilder();
                 // All channels of this machine are disabled before the enabling step below.
                 // Without this, channels left from an earlier save would stay enabled.
-                sbSql.AppendFormat("update {0}t_BAS_MachineChannels set IsEnabled=0 where MachineID={1}", s_Str,Mtd.MachineID);
+                sbSql.AppendFormat("update {0}t_BAS_MachineChannels set IsEnabled=0 where MachineID={1}", tablePrefix,Mtd.MachineID);
                 if (Mtd.IntegratedDbMode)
                 {
                     sbSql.AppendLine(string.Format(" and Corp='{0}'", Mtd.BU_Code));
@@ -362,11 +357,11 @@ namespace AutoScale.DAL.AWS
                 _db.ExecuteNonQuery(sbSql.ToString());
                 sbSql.Clear();
 
-                sbSql.AppendFormat("update {0}t_BAS_MachineChannels set IsEnabled=1 from ", s_Str);
+                sbSql.AppendFormat("update {0}t_BAS_MachineChannels set IsEnabled=1 from ", tablePrefix);
                 // For each channel type and material, only the lowest ChannelNo is re-enabled.
                 // Channels whose tank has no material stay disabled. ChannelNo is compared as a
                 // number, so channel 9 comes before channel 10.
-                sbSql.AppendLine(string.Format("(select ChannelType ct,MIN(CAST(ChannelNo AS int)) cn from {0}t_BAS_MachineChannels t1 left join {0}t_BAS_Buckets t2 on t1.BucketID=t2.id ",s_Str));
+                sbSql.AppendLine(string.Format("(select ChannelType ct,MIN(CAST(ChannelNo AS int)) cn from {0}t_BAS_MachineChannels t1 left join {0}t_BAS_Buckets t2 on t1.BucketID=t2.id ",tablePrefix));
                 sbSql.AppendFormat("where MachineID={0} and ISNULL(MaterialNo,'')<>'' ", Mtd.MachineID);
                 if (Mtd.IntegratedDbMode)
                 {

@@ -34,7 +34,7 @@ namespace AutoScale.DAL.CommonClass
             try
             {
                 // The lock serializes the upload procedure across threads in this process only.
-                lock (lockf)
+                lock (uploadLock)
                 {
                     db.ExecuteNonQuery("EXEC p_ExecuteUploadTasks");
                 }
@@ -88,7 +88,7 @@ namespace AutoScale.DAL.CommonClass
 
         }
 
-        private static object lockf = new object();
+        private static object uploadLock = new object();
       
     }
 }

@@ -666,13 +666,13 @@ namespace AutoScale.DAL.Forms
         where WorkOrderNo='{0}' and PlatformID != 0
 ", pWorkOrderNo);
                     // Sorted by SN so the first match for a step is the lowest SN entry.
-                    var erc = db.ExecuteDataTable(sb.ToString()).AsEnumerable()
+                    var processTexts = db.ExecuteDataTable(sb.ToString()).AsEnumerable()
                         .OrderBy(p => p.Field<int>("SN"))
                         .Select(p => new { SN = p.Field<int>("SN"), LanguageText = p.Field<string>("LanguageWordCode") }); //v1.3.6
                     DataTable dtWOProcessText = new DataTable();
                     dtWOProcessText.Columns.Add("SN");
                     dtWOProcessText.Columns.Add("LanguageText");
-                    erc.ToList().ForEach(q =>
+                    processTexts.ToList().ForEach(q =>
                     {
                         dtWOProcessText.Rows.Add(q.SN, q.LanguageText);
                     });
@@ -930,13 +930,13 @@ namespace AutoScale.DAL.Forms
         on t1.PlatformID = t2.id
         where WorkOrderNo='{0}' and PlatformID != 0
 ", pWorkOrderNo);
-                var ertwow = db.ExecuteDataTable(sb.ToString()).AsEnumerable()
+                var processTexts = db.ExecuteDataTable(sb.ToString()).AsEnumerable()
                     .OrderBy(p => p.Field<int>("SN"))
                     .Select(p => new { SN = p.Field<int>("SN"), LanguageText = p.Field<string>("LanguageWordCode") }); //v1.3.6
                 DataTable dtWOProcessText = new DataTable();
                 dtWOProcessText.Columns.Add("SN");
                 dtWOProcessText.Columns.Add("LanguageText");
-                ertwow.ToList().ForEach(q =>
+                processTexts.ToList().ForEach(q =>
                 {
                     dtWOProcessText.Rows.Add(q.SN, q.LanguageText);
                 });
@@ -1631,8 +1631,8 @@ namespace AutoScale.DAL.Forms
                     DataRow[] rows = dt_Condition.AsEnumerable().Where(c => c["ConfigSN"].ToString() == dr["Condition"].ToString()).ToArray();
                     if (rows.Length > 0)
                     {
-                        DataRow[] rowss = _dtML.Select(string.Format("WordCode='{0}' and LanguageCode='{1}'", rows[0]["LanguageWordCode"].ToString(), Common.Mtd.Language));
-                        dr["Condition"] = rowss.Length > 0 ? rowss[0]["LanguageText"].ToString() : "";
+                        DataRow[] conditionTexts = _dtML.Select(string.Format("WordCode='{0}' and LanguageCode='{1}'", rows[0]["LanguageWordCode"].ToString(), Common.Mtd.Language));
+                        dr["Condition"] = conditionTexts.Length > 0 ? conditionTexts[0]["LanguageText"].ToString() : "";
                     }
                     else dr["Condition"] = ""; //原先是顯示"投粉等待"，後來決議，並非製程的必要attribute，因此不顯示。
                 }
@@ -1647,7 +1647,7 @@ namespace AutoScale.DAL.Forms
 ", pWorkOrderNo);
                 // The inner join on trimmed codes drops any extra label that lacks a translation
                 // in the current language.
-                var erc = db.ExecuteDataTable(sb.ToString()).AsEnumerable()
+                var processTexts = db.ExecuteDataTable(sb.ToString()).AsEnumerable()
                        .Join(_dtML.AsEnumerable(),
                              p => p.Field<string>("LanguageWordCode").Trim(),
                              w => w.Field<string>("WordCode"),
@@ -1658,7 +1658,7 @@ namespace AutoScale.DAL.Forms
                 DataTable dtWOProcessText = new DataTable();
                 dtWOProcessText.Columns.Add("SN");
                 dtWOProcessText.Columns.Add("LanguageText");
-                erc.ToList().ForEach(q =>
+                processTexts.ToList().ForEach(q =>
                 {
                     dtWOProcessText.Rows.Add(q.SN, q.LanguageText);
                 });
