@@ -119,7 +119,7 @@ namespace ModbusInterface
         /// This is the index of the device group being read in the current round. It is advanced
         /// only by the read-complete callback.
         /// </summary>
-        private int iFlag = 0;
+        private int groupIndex = 0;
 
         
 
@@ -207,16 +207,16 @@ namespace ModbusInterface
                 // work order, recipe, batch and part-number fields. Only the exact string "Y" sets
                 // a bit; any other value clears it. Every title looked up here must exist in the
                 // table, because FirstOrDefault returns null and the assignment then throws.
-                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale01Weighing").FirstOrDefault().BitValue = blWO[0] == "Y" ? true : false;
-                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale01Discharging").FirstOrDefault().BitValue = blWO[1] == "Y" ? true : false;
-                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale01RelayTankDischarging").FirstOrDefault().BitValue = blWO[2] == "Y" ? true : false;
-                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale02Weighing").FirstOrDefault().BitValue = blWO[3] == "Y" ? true : false;
-                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale02Discharging").FirstOrDefault().BitValue = blWO[4] == "Y" ? true : false;
-                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale02RelayTankDischarging").FirstOrDefault().BitValue = blWO[5] == "Y" ? true : false;
-                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale03Weighing").FirstOrDefault().BitValue = blWO[6] == "Y" ? true : false;
-                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale03Discharging").FirstOrDefault().BitValue = blWO[7] == "Y" ? true : false;
-                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale03RelayTankDischarging").FirstOrDefault().BitValue = blWO[8] == "Y" ? true : false;
-                RealTimeValueClass.blInputStatus.Where(o => o.Title == "RubberScaleDischarging").FirstOrDefault().BitValue = blWO[9] == "Y" ? true : false;
+                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale01Weighing").FirstOrDefault().BitValue = blWO[0] == "Y";
+                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale01Discharging").FirstOrDefault().BitValue = blWO[1] == "Y";
+                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale01RelayTankDischarging").FirstOrDefault().BitValue = blWO[2] == "Y";
+                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale02Weighing").FirstOrDefault().BitValue = blWO[3] == "Y";
+                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale02Discharging").FirstOrDefault().BitValue = blWO[4] == "Y";
+                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale02RelayTankDischarging").FirstOrDefault().BitValue = blWO[5] == "Y";
+                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale03Weighing").FirstOrDefault().BitValue = blWO[6] == "Y";
+                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale03Discharging").FirstOrDefault().BitValue = blWO[7] == "Y";
+                RealTimeValueClass.blInputStatus.Where(o => o.Title == "Scale03RelayTankDischarging").FirstOrDefault().BitValue = blWO[8] == "Y";
+                RealTimeValueClass.blInputStatus.Where(o => o.Title == "RubberScaleDischarging").FirstOrDefault().BitValue = blWO[9] == "Y";
 
                 //生产工单号
                 List<IOModel> ltWO = RealTimeValueClass.blInputReg.Where(o => o.Title == "WorkOrder").ToList();
@@ -381,7 +381,7 @@ namespace ModbusInterface
             try
             {
                 fpScan = new FatekProtocol();
-                ((FatekProtocolYH)(this.fpScan)).ReadSeriesDataComplete += new DeviceService.NetWork.ReceiveEvent.PLCRespondHandler(fpScan_ReadSeriesDataComplete);
+                this.fpScan.ReadSeriesDataComplete += new DeviceService.NetWork.ReceiveEvent.PLCRespondHandler(fpScan_ReadSeriesDataComplete);
 
                 while (this.isRun)
                 {
@@ -389,10 +389,10 @@ namespace ModbusInterface
                     if (dsm.ListDeviceGroup.Count <= 0)
                         break;
 
-                    // A new round over the groups starts here only when iFlag is back at 0. Each
+                    // A new round over the groups starts here only when groupIndex is back at 0. Each
                     // later group is requested from the read-complete callback, so the loop only
                     // restarts the chain.
-                    if (iFlag == 0)
+                    if (groupIndex == 0)
                     {
                         ReadPLC();
                     }
@@ -414,21 +414,21 @@ namespace ModbusInterface
         {
             try
             {
-                // Once every group has been read, iFlag is reset to 0 without issuing a read. The
+                // Once every group has been read, groupIndex is reset to 0 without issuing a read. The
                 // scan loop then starts the next round on its next tick.
-                if (iFlag >= dsm.ListDeviceGroup.Count)
+                if (groupIndex >= dsm.ListDeviceGroup.Count)
                 {
-                    iFlag = 0;
+                    groupIndex = 0;
                     return;
                 }
                 else
                 {
                     // Only groups of type "M" use the M read command; every other IOType is read
                     // with the D command.
-                    if (dsm.ListDeviceGroup[iFlag].IOType == "M")
-                        ((FatekProtocolYH)(this.fpScan)).ReadSeriesData(dsm.IP,int.Parse(dsm.Port),dsm.StationNo, DeviceService.CommandCode.M读, dsm.ListDeviceGroup[iFlag].IO_Address, dsm.ListDeviceGroup[iFlag].Length);
+                    if (dsm.ListDeviceGroup[groupIndex].IOType == "M")
+                        this.fpScan.ReadSeriesData(dsm.IP,int.Parse(dsm.Port),dsm.StationNo, DeviceService.CommandCode.M读, dsm.ListDeviceGroup[groupIndex].IO_Address, dsm.ListDeviceGroup[groupIndex].Length);
                     else
-                        ((FatekProtocolYH)(this.fpScan)).ReadSeriesData(dsm.IP, int.Parse(dsm.Port), dsm.StationNo, DeviceService.CommandCode.D读, dsm.ListDeviceGroup[iFlag].IO_Address, dsm.ListDeviceGroup[iFlag].Length);
+                        this.fpScan.ReadSeriesData(dsm.IP, int.Parse(dsm.Port), dsm.StationNo, DeviceService.CommandCode.D读, dsm.ListDeviceGroup[groupIndex].IO_Address, dsm.ListDeviceGroup[groupIndex].Length);
                 }
             }
             catch (Exception e)
@@ -441,7 +441,7 @@ namespace ModbusInterface
         {
             try
             {
-                // An empty reply leaves iFlag unchanged, so the ReadPLC call below asks for the
+                // An empty reply leaves groupIndex unchanged, so the ReadPLC call below asks for the
                 // same group again.
                 if (pointValue.Count > 0)
                 {
@@ -449,10 +449,10 @@ namespace ModbusInterface
                     foreach (KeyValuePair<string, string> kvp in pointValue)
                     {
 
-                        // iFlag still points at the group this reply belongs to. It must be
+                        // groupIndex still points at the group this reply belongs to. It must be
                         // advanced only after the mapping, or points would be looked up in the
                         // next group's list.
-                        DeviceModel dm = dsm.ListDeviceGroup[iFlag].ListDevice.Where(o => o.IO_Address == kvp.Key).FirstOrDefault();
+                        DeviceModel dm = dsm.ListDeviceGroup[groupIndex].ListDevice.Where(o => o.IO_Address == kvp.Key).FirstOrDefault();
                         if (dm == null) continue;
 
                         switch (dm.FunctionCode)
@@ -464,14 +464,14 @@ namespace ModbusInterface
                                 // this point only, not the rest of the reply.
                                 if (iom == null) continue;
 
-                                iom.BitValue = kvp.Value == "1" ? true : false;
+                                iom.BitValue = kvp.Value == "1";
                                 break;
                             //线圈状态
                             case "02":
                                 iom = RealTimeValueClass.blInputStatus.Where(m => m.IOAddress == dm.ModbusAddress).FirstOrDefault();
                                 if (iom == null) continue;
 
-                                iom.BitValue = kvp.Value == "1" ? true : false;
+                                iom.BitValue = kvp.Value == "1";
                                 break;
                             //保持寄存器
                             case "03":
@@ -526,7 +526,7 @@ namespace ModbusInterface
 
                     }
 
-                    iFlag++;
+                    groupIndex++;
                 }
 
 
@@ -540,7 +540,7 @@ namespace ModbusInterface
                 Log.GetIns().WriteErrorLog(e, Log.LogType.Serial);
                 // On an error the group is skipped rather than retried, so a single failing block
                 // cannot stall the whole chain.
-                iFlag++;
+                groupIndex++;
 
                 //读取下一段
                 ReadPLC();
@@ -594,7 +594,7 @@ namespace ModbusInterface
 
                     if (fpScan != null)
                     {
-                        ((FatekProtocolYH)(this.fpScan)).Dispose();
+                        this.fpScan.Dispose();
                     }
 
                     if (ScanThread != null)
