@@ -67,7 +67,7 @@ namespace SystemSettings
             {
                 // Runs first so the localised label text is in place before it is captured as the
                 // template below.
-                fromInitialize();
+                formInitialize();
                 //数据源选项初始化
                 txtClearDBIP.Text = _systemConfig.ContainsKey("DBIP") ? _systemConfig["DBIP"] : "127.0.0.1\\SQLEXPRESS";
                 // Must come before ClearDateBind, whose SelectedValue assignment fires
@@ -221,11 +221,11 @@ namespace SystemSettings
                 // worker's result.
                 bool isDataSuc = true;
                 //等待数据清理处理结束
-                new frmWaitingBox(new EventHandler<EventArgs>((EventHandler<EventArgs>)((obj, args) =>
+                new frmWaitingBox(new EventHandler<EventArgs>((obj, args) =>
                 {
                     // Runs on a thread pool thread started by the waiting box.
                     isDataSuc = DataBaseClear(DataBaseNameList);
-                })));
+                }));
 
                 if (isDataSuc)
                 {

@@ -96,7 +96,7 @@ namespace SystemSettings
         /// <summary>
         /// 窗体初始化
         /// </summary>
-        public void fromInitialize()
+        public void formInitialize()
         {
             // A missing key shows a message box, and initialisation continues.
             if (_systemConfig.Count > 0)

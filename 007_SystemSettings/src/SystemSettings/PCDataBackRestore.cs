@@ -29,7 +29,7 @@ namespace SystemSettings
         {
             try
             {
-                fromInitialize();
+                formInitialize();
                 txtDBIP.Text = _systemConfig.ContainsKey("DBIP") ? _systemConfig["DBIP"] : "127.0.0.1\\SQLEXPRESS";
                 dbHelper.DB.DBIP = txtDBIP.Text.Trim();
                 dgvDataBase.AutoGenerateColumns = false;

@@ -23,7 +23,7 @@ namespace SystemSettings
         /// 监控间隔时间（ms）
         /// 默认为500ms
         /// </summary>
-        public int TimeSpan { get; set; }
+        public int TickInterval { get; set; }
 
         /// <summary>
         /// 是否启动淡入淡出效果
@@ -52,12 +52,12 @@ namespace SystemSettings
         {
             this.InitializeComponent();
             this.Opacity = 1;
-            this.TimeSpan = 500;
+            this.TickInterval = 500;
 
             this._Method = method;
 
             // Polls every 500 ms, overriding the designer's 1000.
-            this.timer1.Interval = this.TimeSpan;
+            this.timer1.Interval = this.TickInterval;
             this.timer1.Start();
         }
 

@@ -73,30 +73,30 @@ namespace SystemSettings.BLL
                 }
 
                 //流文件块大小定义
-                int ChunkCount = ChunkSize * 1024;
+                int ChunkBytes = ChunkSize * 1024;
                 // The offset is the byte position within the server file, and the service places
-                // each chunk there. With ChunkSize 64, ChunkCount is 65536 and the chunks go to
+                // each chunk there. With ChunkSize 64, ChunkBytes is 65536 and the chunks go to
                 // offsets 0, 65536, 131072, and so on.
                 int offset = 0;
-                // i counts the calls made here, and UploadFileChunkCallback lowers it. Nothing
-                // shown in this class reads it.
-                i++;
+                // chunkCalls counts the calls made here, and UploadFileChunkCallback lowers it.
+                // Nothing shown in this class reads it.
+                chunkCalls++;
 
                 // The loop sends only full chunks. A 150000-byte file with 65536-byte chunks sends
                 // two full chunks, then one of 16928 bytes after the loop.
-                while (intFileLength >= ChunkCount)
+                while (intFileLength >= ChunkBytes)
                 {
-                    byte[] buffer = new byte[ChunkCount];
+                    byte[] buffer = new byte[ChunkBytes];
                     objFile.Read(buffer, 0, buffer.Length); //把文件读进缓冲区
                     strRes = oaWS.UploadFileChunkBytes(buffer, offset); //写文件到服务端
                     if (strRes.ToUpper() != "SUC")
                     {
                         break;
                     }
-                    offset += ChunkCount;
-                    intFileLength -= ChunkCount;
+                    offset += ChunkBytes;
+                    intFileLength -= ChunkBytes;
 
-                    i++;
+                    chunkCalls++;
                 }
                 // A chunk failure ends the upload, and the remaining bytes are never sent.
                 if (strRes.ToUpper() != "SUC")
@@ -112,7 +112,7 @@ namespace SystemSettings.BLL
                     objFile.Read(buffer, 0, buffer.Length); //把文件读进缓冲区
                     strRes = oaWS.UploadFileChunkBytes(buffer, offset); //写文件到服务端
 
-                    i++;
+                    chunkCalls++;
                 }
 
                 objFile.Close();
@@ -129,14 +129,14 @@ namespace SystemSettings.BLL
         /// A single client instance is shared by every static method in this class.
         /// </summary>
         static WinOAWebService oaWS = new WinOAWebService();
-        static int i = -1;
+        static int chunkCalls = -1;
         /// <summary>
-        /// Ends an asynchronous chunk upload and lowers i.
+        /// Ends an asynchronous chunk upload and lowers chunkCalls.
         /// </summary>
         static void UploadFileChunkCallback(IAsyncResult ar)
         {
             oaWS.EndUploadFileChunkBytes(ar);
-            i--;
+            chunkCalls--;
         }
 
         /// <summary>
@@ -164,7 +164,6 @@ namespace SystemSettings.BLL
         {
             try
             {
-                string strRes = string.Empty;
                 return oaWS.SaveUploadFilesInfo(SrvTag, FileTitle, FileSize); //保存文件信息到服务端
             }
             catch (Exception ee)
@@ -202,23 +201,23 @@ namespace SystemSettings.BLL
 
               
                //分块备用
-               int ChunkCount = ChunkSize * 1024;
+               int ChunkBytes = ChunkSize * 1024;
                 int offset = 0;
-                i++;
+                chunkCalls++;
 
-                while (intFileLength >= ChunkCount)
+                while (intFileLength >= ChunkBytes)
                 {
-                    byte[] buffer = new byte[ChunkCount];
+                    byte[] buffer = new byte[ChunkBytes];
                     objFile.Read(buffer, 0, buffer.Length); //把文件读进缓冲区
                     strRes = oaWS.UploadFileChunkBytes(buffer, offset); //写文件到服务端
                     if (strRes.ToUpper() != "SUC")
                     {
                         break;
                     }
-                    offset += ChunkCount;
-                    intFileLength -= ChunkCount;
+                    offset += ChunkBytes;
+                    intFileLength -= ChunkBytes;
 
-                    i++;
+                    chunkCalls++;
                 }
                 if (strRes.ToUpper() != "SUC")
                 {
@@ -231,7 +230,7 @@ namespace SystemSettings.BLL
                     objFile.Read(buffer, 0, buffer.Length); //把文件读进缓冲区
                     strRes = oaWS.UploadFileChunkBytes(buffer, offset); //写文件到服务端
 
-                    i++;
+                    chunkCalls++;
                 }
 
                 objFile.Close();

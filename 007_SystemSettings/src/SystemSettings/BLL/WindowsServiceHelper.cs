@@ -70,8 +70,8 @@ namespace SystemSettings.BLL
                 ServiceController[] serviceController = ServiceController.GetServices();// LINQ
                 if (serviceController.Count() > 0)
                 {
-                    var controller = serviceController.AsEnumerable().Where(q => q.ServiceName == serviceName);
-                    if (controller != null && controller.ToList().Count() > 0)
+                    var controller = serviceController.Where(q => q.ServiceName == serviceName);
+                    if (controller.Count() > 0)
                     {
                         return true;
                     }
@@ -154,7 +154,7 @@ namespace SystemSettings.BLL
                     if (control.Status == ServiceControllerStatus.Running)
                     {
                         control.Stop();
-                        control.WaitForStatus(ServiceControllerStatus.Stopped, System.TimeSpan.FromSeconds(30));
+                        control.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                     }
                 }
             }
