@@ -389,9 +389,9 @@ namespace ModbusInterface
                     if (dsm.ListDeviceGroup.Count <= 0)
                         break;
 
-                    // A new round over the groups starts here only when groupIndex is back at 0. Each
-                    // later group is requested from the read-complete callback, so the loop only
-                    // restarts the chain.
+                    // A new round over the groups starts here only when groupIndex is back at 0.
+                    // Each later group is requested from the read-complete callback, so the loop
+                    // only restarts the chain.
                     if (groupIndex == 0)
                     {
                         ReadPLC();
@@ -414,8 +414,8 @@ namespace ModbusInterface
         {
             try
             {
-                // Once every group has been read, groupIndex is reset to 0 without issuing a read. The
-                // scan loop then starts the next round on its next tick.
+                // Once every group has been read, groupIndex is reset to 0 without issuing a read.
+                // The scan loop then starts the next round on its next tick.
                 if (groupIndex >= dsm.ListDeviceGroup.Count)
                 {
                     groupIndex = 0;

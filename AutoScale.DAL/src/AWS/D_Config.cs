@@ -126,7 +126,7 @@ namespace AutoScale.DAL.AWS
         {
             try
             {
-                return (Int32.Parse(_db.ExecuteScalar("select COUNT(id) from t_SYS_Encryption where id='" + LevelID.Replace("'", "''") + "' and Password='" + new Mtd().MD5(strPassword) + "'").ToString()) > 0);
+                return Int32.Parse(_db.ExecuteScalar("select COUNT(id) from t_SYS_Encryption where id='" + LevelID.Replace("'", "''") + "' and Password='" + new Mtd().MD5(strPassword) + "'").ToString()) > 0;
             }
             catch
             {
