@@ -54,10 +54,13 @@ namespace BackEnd.Tests
                 ScaleFormulaModels = new List<ScaleFormulaModel> { new ScaleFormulaModel { ScaleType = ScaleTypeEnum.HostScale, Batch = 10, TargetBatch = 2 } } };
         }
 
+        /// <summary>
+        /// Up to 30 s: a schedule reload can wait out SqlClient's 15 s connect timeout first.
+        /// </summary>
         static void WaitFor(Func<bool> condition)
         {
             Stopwatch watch = Stopwatch.StartNew();
-            while (!condition() && watch.ElapsedMilliseconds < 10000)
+            while (!condition() && watch.ElapsedMilliseconds < 30000)
             {
                 Thread.Sleep(50);
             }
